@@ -80,11 +80,11 @@ namespace GarraNia
             XFont font = null;
             if (isBold)
             {
-                font = new XFont("Arial", 7, XFontStyle.Bold);
+                font = new XFont("Arial", 7, XFontStyleEx.Bold);
             }
             else
             {
-                font = new XFont("Arial", 7, XFontStyle.Regular);
+                font = new XFont("Arial", 7, XFontStyleEx.Regular);
             }
 
             // The box is one page wide and 10 points high, starting 2 points in from the given
@@ -98,11 +98,11 @@ namespace GarraNia
             XFont font = null;
             if (isBold)
             {
-                font = new XFont("Arial", fontSize, XFontStyle.Bold);
+                font = new XFont("Arial", fontSize, XFontStyleEx.Bold);
             }
             else
             {
-                font = new XFont("Arial", fontSize, XFontStyle.Regular);
+                font = new XFont("Arial", fontSize, XFontStyleEx.Regular);
             }
 
             // Only this overload switches to Arial Unicode MS when the Chinese flag is set. The
@@ -111,11 +111,11 @@ namespace GarraNia
             {
                 if(isBold)
                 {
-                     font = new XFont("Arial Unicode MS", fontSize, XFontStyle.Bold);
+                     font = new XFont("Arial Unicode MS", fontSize, XFontStyleEx.Bold);
                 }
                 else
                 {
-                    font = new XFont("Arial Unicode MS", fontSize, XFontStyle.Regular);
+                    font = new XFont("Arial Unicode MS", fontSize, XFontStyleEx.Regular);
                 }
             }
 
@@ -127,15 +127,15 @@ namespace GarraNia
             XFont font = null;
             if (isBold)
             {
-                font = new XFont("Arial", fontSize, XFontStyle.Bold);
+                font = new XFont("Arial", fontSize, XFontStyleEx.Bold);
             }
             else if(isItalic)
             {
-                font = new XFont("Arial", fontSize, XFontStyle.Italic);
+                font = new XFont("Arial", fontSize, XFontStyleEx.Italic);
             }
             else
             {
-                font = new XFont("Arial", fontSize, XFontStyle.Regular);
+                font = new XFont("Arial", fontSize, XFontStyleEx.Regular);
             }
 
             gfx.DrawString(text, font, XBrushes.Black, new XRect(horizontalPos + 2, verticalPos + 2, page.Width, 10), XStringFormats.TopLeft);
@@ -146,11 +146,11 @@ namespace GarraNia
             XFont font = null;
             if (isBold)
             {
-                font = new XFont("Arial", 7, XFontStyle.Bold);
+                font = new XFont("Arial", 7, XFontStyleEx.Bold);
             }
             else
             {
-                font = new XFont("Arial", 7, XFontStyle.Regular);
+                font = new XFont("Arial", 7, XFontStyleEx.Regular);
             }
 
             gfx.DrawString(text, font, XBrushes.White, new XRect(horizontalPos + 2, verticalPos + 2, page.Width, 10), XStringFormats.TopLeft);
@@ -217,7 +217,7 @@ namespace GarraNia
             string imagePath = AppDomain.CurrentDomain.BaseDirectory + @"\Images" + @"\" + "DA.BMP";
             DrawImage(gfx, 0, imagePath, 400, 30);
 
-            XFont fontText = new XFont("Arial", 12, XFontStyle.Underline);
+            XFont fontText = new XFont("Arial", 12, XFontStyleEx.Underline);
 
             // Any exception here, including a missing logo image or a bad slot number, ends the
             // report with nothing saved and no message shown.
@@ -486,6 +486,11 @@ namespace GarraNia
                 currentIndex = lastWrap + maxLineLength > text.Length ? text.Length :
                     (text.LastIndexOfAny(new char[] { ' ', ',', '.', '?', '!', ':', ';', '-', '\n', '\r', '\t' },
                     Math.Min(text.Length - 1, lastWrap + maxLineLength)) + 1);
+                // If no break character was found after lastWrap, the cut falls back to a hard
+                // split at maxLineLength. Without this the loop would never advance. For example,
+                // a 120-character word with a limit of 50 gives pieces of 50, 50 and 20.
+                if (currentIndex <= lastWrap)
+                    currentIndex = Math.Min(lastWrap + maxLineLength, text.Length);
                 // check for \r\n in string
                 if (text.Substring(lastWrap, currentIndex - lastWrap).Contains("\r\n"))
                 {
@@ -498,11 +503,6 @@ namespace GarraNia
                     }
                     currentIndex = lastWrap + newLineFound;
                 }
-                // If no break character was found after lastWrap, the cut falls back to a hard
-                // split at maxLineLength. Without this the loop would never advance. For example,
-                // a 120-character word with a limit of 50 gives pieces of 50, 50 and 20.
-                if (currentIndex <= lastWrap)
-                    currentIndex = Math.Min(lastWrap + maxLineLength, text.Length);
                 // Whitespace, including the CR and LF left at the edges by a split, is trimmed
                 // from each stored line, but not from inside it.
                 list.Add(text.Substring(lastWrap, currentIndex - lastWrap).Trim(whitespace));

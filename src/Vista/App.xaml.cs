@@ -9,7 +9,7 @@ namespace Vista
 	/// Interaction logic for App.xaml
 	/// </summary>
 	//================================================================
-	public partial class App : Application
+	public partial class App : WpfApplication1.App
 	{
 	}
 }
