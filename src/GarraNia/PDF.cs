@@ -31,8 +31,8 @@ namespace GarraNia
         protected double borderWidth;
         protected XPen borderPen;
         //====================================================================================
-        ResourceManager res_man;   // declare Resource manager to access to specific cultureinfo
-        CultureInfo cul;       // declare culture info
+        internal ResourceManager res_man;   // declare Resource manager to access to specific cultureinfo
+        internal CultureInfo cul;       // declare culture info
         //====================================================================================
         public PDF()
         {

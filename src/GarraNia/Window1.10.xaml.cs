@@ -161,6 +161,180 @@ namespace GarraNia
             }
         }
 
+        /// <summary>
+        /// Lists and host-configures the device as eraseDTC_trace does, keeping a link that is
+        /// already open: listing is tried once, then up to 100 more times 250 ms apart, and host
+        /// configuration up to 5 times 250 ms apart. Returns whether the link is configured.
+        /// </summary>
+        private bool ConnectDTCDevice()
+        {
+            if (!appClass.isListDevicesOK)
+            {
+                if (DACommsWrapper._ListDevices() == 1u)
+                {
+                    appClass.isListDevicesOK = true;
+                }
+                else
+                {
+                    for (int i = 0; i < 100; i++)
+                    {
+                        if (DACommsWrapper._ListDevices() == 1u)
+                        {
+                            appClass.isListDevicesOK = true;
+                            break;
+                        }
+
+                        Thread.Sleep(250);
+                    }
+                }
+            }
+
+            if (appClass.isListDevicesOK && !appClass.isDAVINAHostConfigureOK)
+            {
+                for (int i = 0; i < 5; i++)
+                {
+                    if (DACommsWrapper._HostConfigure((uint)0) == 0) { appClass.isDAVINAHostConfigureOK = true; break; }
+                    Thread.Sleep(250);
+                }
+            }
+
+            return appClass.isDAVINAHostConfigureOK;
+        }
+
+        /// <summary>
+        /// Reads the saved DTC block of one slot (1 to 5, sent as slotNum - 1 as the erase sends
+        /// it) into appClass.dtcInfo[slotNum].data for DecodeDTCBlock. The request is
+        /// DTCReadCommand, the slot and a block number counted from 0. Each reply is laid out as
+        /// GetSession's blocks: pTx[1] - 2 data bytes from pTx[4], and a 1 in pTx[3] on the last
+        /// block. The device is then reset and both link flags cleared. When the last block is not
+        /// reached or fewer than the 23 header bytes came back, data is left as it was, the label
+        /// shows the error and an exception is thrown, so the download handler skips decoding,
+        /// printing and saving instead of reporting old or empty data.
+        /// </summary>
+        private unsafe void DTC_save_blocks_used(int slotNum)
+        {
+            byte[] txMessage = new byte[300];
+            System.Collections.Generic.List<byte> dtcBlock = new System.Collections.Generic.List<byte>();
+            bool isLastBlock = false;
+
+            try
+            {
+                if (ConnectDTCDevice())
+                {
+                    // The block number is one byte, so at most 256 blocks are asked for. A reply
+                    // that is not the last but brings no data also ends the loop, so a device
+                    // that has nothing more to send cannot keep it asking.
+                    for (int block = 0; block < 256 && !isLastBlock; block++)
+                    {
+                        // The reply overwrites the request, so the request is rebuilt each pass.
+                        txMessage[0] = DTCReadCommand;
+                        txMessage[1] = (byte)(slotNum - 1);
+                        txMessage[2] = (byte)block;
+
+                        fixed (byte* txPtr = txMessage)
+                        {
+                            if (DACommsWrapper._FlashTest(txPtr, 3) != 0)
+                            {
+                                UpdateInfoWindowText("USB error" + "\r\n");
+                                break;
+                            }
+                            for (int k = 0; k < txPtr[1] - 2; k++) { dtcBlock.Add(txPtr[k + 4]); }
+                            isLastBlock = (txPtr[3] == 1);
+                            if (!isLastBlock && txPtr[1] <= 2) { break; }
+                        }
+                    }
+                }
+                else
+                {
+                    UpdateInfoWindowText(res_man.GetString("TXT_CONN_FAILED", cul) + "\r\n");
+                }
+            }
+            catch (Exception)
+            {
+                isLastBlock = false;
+            }
+
+            appClass.isDAVINAHostConfigureOK = false;
+            appClass.isListDevicesOK = false;
+            try
+            {
+                DACommsWrapper._ResetDevice();
+            }
+            catch (Exception)
+            {
+            }
+
+            if (!isLastBlock || dtcBlock.Count < 23)
+            {
+                lblDTCInformation.Content = res_man.GetString("TXT_SAVED_DTC", cul) + slotNum.ToString() + " - " + res_man.GetString("TXT_ERROR", cul);
+                throw new InvalidOperationException("Saved DTC " + slotNum.ToString() + " could not be read from the device.");
+            }
+            appClass.dtcInfo[slotNum].data = dtcBlock.ToArray();
+        }
+
+        /// <summary>
+        /// Fills the DTC tab from the device. For each slot 0 to 4 it asks for block 0 with
+        /// DTCReadCommand and passes the slot's 23-byte header (date 3, time 3, VIN 17) to
+        /// PopulateDTCInf, which takes the 0-based slot. A slot holds a saved block when that
+        /// first reply carries at least the 23 header bytes (pTx[1] - 2 of them); an empty slot's
+        /// reply carries fewer, and its row stays as ClearDTCInfo left it. A USB error ends the
+        /// reading. The device is then reset and both link flags cleared, as eraseDTC_trace does.
+        /// </summary>
+        private unsafe void Read_DTC_save_blocks_used(object sender, RoutedEventArgs e)
+        {
+            byte[] txMessage = new byte[300];
+
+            try
+            {
+                if (ConnectDTCDevice())
+                {
+                    for (int slot = 0; slot < 5; slot++)
+                    {
+                        byte[] header = null;
+                        txMessage[0] = DTCReadCommand;
+                        txMessage[1] = (byte)slot;
+                        txMessage[2] = 0;
+
+                        fixed (byte* txPtr = txMessage)
+                        {
+                            if (DACommsWrapper._FlashTest(txPtr, 3) != 0)
+                            {
+                                UpdateInfoWindowText("USB error" + "\r\n");
+                                break;
+                            }
+                            if (txPtr[1] - 2 >= 23)
+                            {
+                                header = new byte[23];
+                                for (int k = 0; k < 23; k++) { header[k] = txPtr[k + 4]; }
+                            }
+                        }
+
+                        if (header != null)
+                        {
+                            PopulateDTCInf(header, slot);
+                        }
+                    }
+                }
+                else
+                {
+                    UpdateInfoWindowText(res_man.GetString("TXT_CONN_FAILED", cul) + "\r\n");
+                }
+            }
+            catch (Exception)
+            {
+            }
+
+            appClass.isDAVINAHostConfigureOK = false;
+            appClass.isListDevicesOK = false;
+            try
+            {
+                DACommsWrapper._ResetDevice();
+            }
+            catch (Exception)
+            {
+            }
+        }
+
         #region Languages
         private void btnLanguages_Click(object sender, RoutedEventArgs e)
         {

@@ -564,7 +564,7 @@ namespace GarraNia
 						else
 						{
 							this.ClearInfoWindowText();
-							this.DoEvents();
+							Window1.DoEvents();
 							this.UpdateInfoWindowText(string.Concat(new object[]
 							{
 								this.res_man.GetString("TXT_YOUR", this.cul),

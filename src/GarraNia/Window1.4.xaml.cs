@@ -1,6 +1,6 @@
 using System;
 using System.Net;
-using GarraNia.SSTWebService;
+using GarraNia.WebService;
 using System.Data;
 using System.Windows;
 using System.Windows.Media;
@@ -9,12 +9,10 @@ using System.Windows.Controls;
 using System.Windows.Threading;
 using System.Globalization;
 using System.Net.NetworkInformation;
-using DAComms;
 using Microsoft.Win32;
 using System.Threading;
 using System.Text;
 using System.Text.RegularExpressions;
-using IntelHex;
 using System.Windows.Controls.Primitives;
 using System.Linq;
 using Forms = System.Windows.Forms;
@@ -729,6 +727,7 @@ namespace GarraNia
                   else
                   {
                     ClearInfoWindowText();
+                    DoEvents();
                     // The message depends on the last known connection state. Online means the
                     // service refused activation; offline asks the user to connect and submit
                     // again.
@@ -818,6 +817,7 @@ namespace GarraNia
               else
               {
                 ClearInfoWindowText();
+                DoEvents();
                 if(appClass.InternetStatus == AppClass.InternetConnectionState.INTERNET_CONNECTION_ONLINE)
                 {
                   UpdateInfoWindowText(res_man.GetString("TXT_ERROR_ACTIVATING",cul) + appClass.currentDevice

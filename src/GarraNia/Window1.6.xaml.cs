@@ -9,11 +9,8 @@ using System.Net.Sockets;
 using System.Net.Configuration;
 using System.Xml.Serialization;
 using System.Web;
-using Business;
-using BRATAVIK.SST.SW;
 using System.Security.Permissions;
 using Microsoft.Win32;
-using MiniSW.BRATAVIK.SST.SW;
 using FTD2XX_NET;
 using System.Windows.Threading;
 

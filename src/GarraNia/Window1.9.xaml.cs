@@ -416,6 +416,8 @@ namespace GarraNia
             }
         }
 
+        // No other code names a DTC read command byte: 0x65, beside the erase's 0x64, is this tool's choice.
+        private const byte DTCReadCommand = 0x65;
 
         /// <summary>
         /// Erases one slot after the user confirms. slotNum is 1-based here and is sent as slotNum

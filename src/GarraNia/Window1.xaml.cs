@@ -9,7 +9,6 @@ using FTD2XX_NET;
 using System.Threading;
 using System.Linq;
 using System.Xml.Linq;
-using IntelHex;
 
 namespace GarraNia
 {

@@ -19,7 +19,6 @@ using System.Windows.Media;
 using System.Windows.Media.Imaging;
 using System.Windows.Media.Animation;
 using System.Windows.Threading;
-using IntelHex;
 using GarraNia.WebService;
 
 using System.Runtime.CompilerServices;
@@ -265,6 +264,7 @@ namespace GarraNia
                             {
                                 // A negative version makes Convert.ToByte throw OverflowException.
                                 // The catch below absorbs it, and nothing is written.
+                                userArea[0] = 0;
                                 userArea[1] = System.Convert.ToByte(tempVersion);
                             }
 
@@ -450,6 +450,7 @@ namespace GarraNia
                             }
                             else
                             {
+                                userArea[0] = 0;
                                 userArea[1] = System.Convert.ToByte(tempVersion);
                             }
 
@@ -682,7 +683,7 @@ namespace GarraNia
 
         protected void btnCheckForUpdates_Click(object sender, RoutedEventArgs e)
         {
-            appClass.isConnected = GetDeviceConnected();
+            appClass.isConnected = new DAFTDI().GetDeviceConnected();
             if (appClass.isConnected)
             {
 
@@ -691,7 +692,7 @@ namespace GarraNia
                 bool isGotFTDIDeviceInfo = GetFTDIDeviceInfo();
                 if (isGotFTDIDeviceInfo)
                 {
-                    isGotFTDIDeviceInfo = GetFTDI();
+                    isGotFTDIDeviceInfo = new DAFTDI().GetFTDI();
                 }
 
                 if (isGotFTDIDeviceInfo)
