@@ -51,6 +51,27 @@ namespace GarraNia.Tests
         }
 
         [Fact]
+        public void GetHexData_BadChecksum_Throws()
+        {
+            string path = Path.GetTempFileName();
+            try
+            {
+                File.WriteAllText(path, "S1061000010203E4\r\n");
+                HexFile file = HexFile.Create(path);
+                Assert.True(file.OpenHexFile(path));
+                uint address;
+                byte[] data;
+                byte type;
+                Assert.Throws<System.FormatException>(() => file.GetHexData(out address, out data, out type));
+                file.CloseHexFile();
+            }
+            finally
+            {
+                File.Delete(path);
+            }
+        }
+
+        [Fact]
         public void OpenHexFile_MissingFile_ReturnsFalse()
         {
             string path = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName() + ".s19");
