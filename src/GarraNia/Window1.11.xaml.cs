@@ -37,6 +37,8 @@ namespace GarraNia
         private bool isDebug = false;
 #endif
         private bool isFirstConnection;
+        // A device has gone and the window has not been reset for it yet.
+        private bool isDisconnectPending;
         // Nothing cancels a transfer, so Canceled stays false.
         private bool canceled = false;
         private BackgroundWorker BworkerThread;
@@ -87,12 +89,26 @@ namespace GarraNia
 
         #region Device watch
         /// <summary>
-        /// Refreshes the internet state, then checks the device for updates when it has just been
-        /// plugged in (or reflashed), or resets the window when it has gone. Nothing is done while
-        /// a flash, an update or a feedback upload is running.
+        /// The device watch. Every tick, also while a run is going, a device that has gone sets
+        /// isConnected false and, on a 512, is512Disconnected true, so the run's loops stop. While a
+        /// flash, an update or a feedback upload is running nothing more is done. Otherwise it
+        /// refreshes the internet state, then checks the device for updates when it has just been
+        /// plugged in (or reflashed), clearing is512Disconnected, or resets the window once when
+        /// it has gone, also when it went during a run that has since ended.
         /// </summary>
         private void UpdateDeviceInfo(object sender, EventArgs e)
         {
+            bool isDeviceConnected = new DAFTDI().GetDeviceConnected();
+            if (!isDeviceConnected && appClass.isConnected)
+            {
+                appClass.isConnected = false;
+                if (appClass.isDAST512)
+                {
+                    appClass.is512Disconnected = true;
+                }
+                isDisconnectPending = true;
+            }
+
             if (appClass.isReflashing || appClass.isDeviceUpdating || appClass.isSendingFeedback)
             {
                 return;
@@ -101,19 +117,16 @@ namespace GarraNia
             appClass.InternetStatus = NetworkInterface.GetIsNetworkAvailable() ?
                 AppClass.InternetConnectionState.INTERNET_CONNECTION_ONLINE : AppClass.InternetConnectionState.INTERNET_CONNECTION_OFFLINE;
 
-            bool isDeviceConnected = new DAFTDI().GetDeviceConnected();
             if (isDeviceConnected && (!appClass.isConnected || isFirstConnection))
             {
                 isFirstConnection = false;
+                isDisconnectPending = false;
+                appClass.is512Disconnected = false;
                 btnCheckForUpdates_Click(this, null);
             }
-            else if (!isDeviceConnected && appClass.isConnected)
+            else if (!isDeviceConnected && isDisconnectPending)
             {
-                appClass.isConnected = false;
-                if (appClass.isDAST512)
-                {
-                    appClass.is512Disconnected = true;
-                }
+                isDisconnectPending = false;
                 UpdateFormDeviceDisconnected();
             }
         }
