@@ -160,7 +160,8 @@ namespace GarraNia
                             AppClass.App.AppVers appver = app.Value.appver[cbxVersion.SelectedItem.ToString()];
                             appClass.S19File = _WebService.GetAppS19Data(appver.avid);
                             fileName = Path.Combine(Path.GetTempPath(), _WebService.GetAppS19Filename(appver.avid));
-                            File.WriteAllText(fileName, appClass.S19File);
+                            // One record a line, as SendS19 sends it: HexFile reads the file by lines.
+                            File.WriteAllBytes(fileName, AddLinefeed(Encoding.ASCII.GetBytes(appClass.S19File)));
                             FirmwareName = fileName;
                             appClass.Version = Convert.ToInt32(appver.VersionNumber);
                         }

@@ -832,8 +832,8 @@ namespace GarraNia
                     txtBlockHome.Visibility = Visibility.Hidden;
                 }), null);
 
-                // This runs whether or not a session was found, so the form is always restored at
-                // the end of the worker.
+                // This runs whether or not a session was found, so the registration fields are
+                // always restored at the end of the worker; the completion handler enables the rest.
                 Bworker512SessionDataDisableForm(true);
 
                 appClass.isSendingFeedback = false;
@@ -853,12 +853,13 @@ namespace GarraNia
         }
 
         /// <summary>
-        /// The list is refreshed on completion, after the worker has already cleared
-        /// isSendingFeedback itself.
+        /// The form that GetApplications disabled for the upload is enabled again and the list is
+        /// refreshed on completion, after the worker has already cleared isSendingFeedback itself.
         /// </summary>
         private void BworkerThread512SessionData_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
             appClass.isSendingFeedback = false;
+            DisableForm(true);
             GetApplications();
         }
 

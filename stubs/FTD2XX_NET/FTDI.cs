@@ -12,7 +12,6 @@ namespace FTD2XX_NET
             FT_OK,
             FT_DEVICE_NOT_FOUND,
             FT_DEVICE_NOT_OPENED,
-            FT_INVALID_PARAMETER,
             FT_EEPROM_WRITE_FAILED
         }
 

@@ -299,19 +299,8 @@ namespace GarraNia.WebService
     [System.ComponentModel.DesignerCategoryAttribute("code")]
     public partial class GetACRDataDataCompletedEventArgs : System.ComponentModel.AsyncCompletedEventArgs {
 
-        private object[] results;
-
-        internal GetACRDataDataCompletedEventArgs(object[] results, System.Exception exception, bool cancelled, object userState) :
+        internal GetACRDataDataCompletedEventArgs(System.Exception exception, bool cancelled, object userState) :
                 base(exception, cancelled, userState) {
-            this.results = results;
-        }
-
-        /// <remarks/>
-        public System.Data.DataSet Result {
-            get {
-                this.RaiseExceptionIfNecessary();
-                return ((System.Data.DataSet)(this.results[0]));
-            }
         }
     }
 
@@ -321,19 +310,8 @@ namespace GarraNia.WebService
     [System.ComponentModel.DesignerCategoryAttribute("code")]
     public partial class GetActiveDeviceCompletedEventArgs : System.ComponentModel.AsyncCompletedEventArgs {
 
-        private object[] results;
-
-        internal GetActiveDeviceCompletedEventArgs(object[] results, System.Exception exception, bool cancelled, object userState) :
+        internal GetActiveDeviceCompletedEventArgs(System.Exception exception, bool cancelled, object userState) :
                 base(exception, cancelled, userState) {
-            this.results = results;
-        }
-
-        /// <remarks/>
-        public int Result {
-            get {
-                this.RaiseExceptionIfNecessary();
-                return ((int)(this.results[0]));
-            }
         }
     }
 
@@ -343,19 +321,8 @@ namespace GarraNia.WebService
     [System.ComponentModel.DesignerCategoryAttribute("code")]
     public partial class GetActiveDeviceStatusCompletedEventArgs : System.ComponentModel.AsyncCompletedEventArgs {
 
-        private object[] results;
-
-        internal GetActiveDeviceStatusCompletedEventArgs(object[] results, System.Exception exception, bool cancelled, object userState) :
+        internal GetActiveDeviceStatusCompletedEventArgs(System.Exception exception, bool cancelled, object userState) :
                 base(exception, cancelled, userState) {
-            this.results = results;
-        }
-
-        /// <remarks/>
-        public System.Data.DataSet Result {
-            get {
-                this.RaiseExceptionIfNecessary();
-                return ((System.Data.DataSet)(this.results[0]));
-            }
         }
     }
 
@@ -365,19 +332,8 @@ namespace GarraNia.WebService
     [System.ComponentModel.DesignerCategoryAttribute("code")]
     public partial class GetAllBannerDataCompletedEventArgs : System.ComponentModel.AsyncCompletedEventArgs {
 
-        private object[] results;
-
-        internal GetAllBannerDataCompletedEventArgs(object[] results, System.Exception exception, bool cancelled, object userState) :
+        internal GetAllBannerDataCompletedEventArgs(System.Exception exception, bool cancelled, object userState) :
                 base(exception, cancelled, userState) {
-            this.results = results;
-        }
-
-        /// <remarks/>
-        public System.Data.DataSet Result {
-            get {
-                this.RaiseExceptionIfNecessary();
-                return ((System.Data.DataSet)(this.results[0]));
-            }
         }
     }
 
@@ -387,19 +343,8 @@ namespace GarraNia.WebService
     [System.ComponentModel.DesignerCategoryAttribute("code")]
     public partial class GetAppAndVersionByProductCompletedEventArgs : System.ComponentModel.AsyncCompletedEventArgs {
 
-        private object[] results;
-
-        internal GetAppAndVersionByProductCompletedEventArgs(object[] results, System.Exception exception, bool cancelled, object userState) :
+        internal GetAppAndVersionByProductCompletedEventArgs(System.Exception exception, bool cancelled, object userState) :
                 base(exception, cancelled, userState) {
-            this.results = results;
-        }
-
-        /// <remarks/>
-        public System.Data.DataSet Result {
-            get {
-                this.RaiseExceptionIfNecessary();
-                return ((System.Data.DataSet)(this.results[0]));
-            }
         }
     }
 
@@ -409,19 +354,8 @@ namespace GarraNia.WebService
     [System.ComponentModel.DesignerCategoryAttribute("code")]
     public partial class GetAppByProductCompletedEventArgs : System.ComponentModel.AsyncCompletedEventArgs {
 
-        private object[] results;
-
-        internal GetAppByProductCompletedEventArgs(object[] results, System.Exception exception, bool cancelled, object userState) :
+        internal GetAppByProductCompletedEventArgs(System.Exception exception, bool cancelled, object userState) :
                 base(exception, cancelled, userState) {
-            this.results = results;
-        }
-
-        /// <remarks/>
-        public System.Data.DataSet Result {
-            get {
-                this.RaiseExceptionIfNecessary();
-                return ((System.Data.DataSet)(this.results[0]));
-            }
         }
     }
 
@@ -431,19 +365,8 @@ namespace GarraNia.WebService
     [System.ComponentModel.DesignerCategoryAttribute("code")]
     public partial class GetAppLongDescriptionTranslationCompletedEventArgs : System.ComponentModel.AsyncCompletedEventArgs {
 
-        private object[] results;
-
-        internal GetAppLongDescriptionTranslationCompletedEventArgs(object[] results, System.Exception exception, bool cancelled, object userState) :
+        internal GetAppLongDescriptionTranslationCompletedEventArgs(System.Exception exception, bool cancelled, object userState) :
                 base(exception, cancelled, userState) {
-            this.results = results;
-        }
-
-        /// <remarks/>
-        public System.Data.DataSet Result {
-            get {
-                this.RaiseExceptionIfNecessary();
-                return ((System.Data.DataSet)(this.results[0]));
-            }
         }
     }
 
@@ -453,19 +376,8 @@ namespace GarraNia.WebService
     [System.ComponentModel.DesignerCategoryAttribute("code")]
     public partial class GetAppNameCompletedEventArgs : System.ComponentModel.AsyncCompletedEventArgs {
 
-        private object[] results;
-
-        internal GetAppNameCompletedEventArgs(object[] results, System.Exception exception, bool cancelled, object userState) :
+        internal GetAppNameCompletedEventArgs(System.Exception exception, bool cancelled, object userState) :
                 base(exception, cancelled, userState) {
-            this.results = results;
-        }
-
-        /// <remarks/>
-        public System.Data.DataSet Result {
-            get {
-                this.RaiseExceptionIfNecessary();
-                return ((System.Data.DataSet)(this.results[0]));
-            }
         }
     }
 
@@ -475,19 +387,8 @@ namespace GarraNia.WebService
     [System.ComponentModel.DesignerCategoryAttribute("code")]
     public partial class GetAppPathCompletedEventArgs : System.ComponentModel.AsyncCompletedEventArgs {
 
-        private object[] results;
-
-        internal GetAppPathCompletedEventArgs(object[] results, System.Exception exception, bool cancelled, object userState) :
+        internal GetAppPathCompletedEventArgs(System.Exception exception, bool cancelled, object userState) :
                 base(exception, cancelled, userState) {
-            this.results = results;
-        }
-
-        /// <remarks/>
-        public string Result {
-            get {
-                this.RaiseExceptionIfNecessary();
-                return ((string)(this.results[0]));
-            }
         }
     }
 
@@ -497,19 +398,8 @@ namespace GarraNia.WebService
     [System.ComponentModel.DesignerCategoryAttribute("code")]
     public partial class GetAppS19DataCompletedEventArgs : System.ComponentModel.AsyncCompletedEventArgs {
 
-        private object[] results;
-
-        internal GetAppS19DataCompletedEventArgs(object[] results, System.Exception exception, bool cancelled, object userState) :
+        internal GetAppS19DataCompletedEventArgs(System.Exception exception, bool cancelled, object userState) :
                 base(exception, cancelled, userState) {
-            this.results = results;
-        }
-
-        /// <remarks/>
-        public string Result {
-            get {
-                this.RaiseExceptionIfNecessary();
-                return ((string)(this.results[0]));
-            }
         }
     }
 
@@ -519,19 +409,8 @@ namespace GarraNia.WebService
     [System.ComponentModel.DesignerCategoryAttribute("code")]
     public partial class GetAppS19FilenameCompletedEventArgs : System.ComponentModel.AsyncCompletedEventArgs {
 
-        private object[] results;
-
-        internal GetAppS19FilenameCompletedEventArgs(object[] results, System.Exception exception, bool cancelled, object userState) :
+        internal GetAppS19FilenameCompletedEventArgs(System.Exception exception, bool cancelled, object userState) :
                 base(exception, cancelled, userState) {
-            this.results = results;
-        }
-
-        /// <remarks/>
-        public string Result {
-            get {
-                this.RaiseExceptionIfNecessary();
-                return ((string)(this.results[0]));
-            }
         }
     }
 
@@ -541,19 +420,8 @@ namespace GarraNia.WebService
     [System.ComponentModel.DesignerCategoryAttribute("code")]
     public partial class GetCountryListCompletedEventArgs : System.ComponentModel.AsyncCompletedEventArgs {
 
-        private object[] results;
-
-        internal GetCountryListCompletedEventArgs(object[] results, System.Exception exception, bool cancelled, object userState) :
+        internal GetCountryListCompletedEventArgs(System.Exception exception, bool cancelled, object userState) :
                 base(exception, cancelled, userState) {
-            this.results = results;
-        }
-
-        /// <remarks/>
-        public System.Data.DataSet Result {
-            get {
-                this.RaiseExceptionIfNecessary();
-                return ((System.Data.DataSet)(this.results[0]));
-            }
         }
     }
 
@@ -563,19 +431,8 @@ namespace GarraNia.WebService
     [System.ComponentModel.DesignerCategoryAttribute("code")]
     public partial class GetCustomerFromMenuAppCompletedEventArgs : System.ComponentModel.AsyncCompletedEventArgs {
 
-        private object[] results;
-
-        internal GetCustomerFromMenuAppCompletedEventArgs(object[] results, System.Exception exception, bool cancelled, object userState) :
+        internal GetCustomerFromMenuAppCompletedEventArgs(System.Exception exception, bool cancelled, object userState) :
                 base(exception, cancelled, userState) {
-            this.results = results;
-        }
-
-        /// <remarks/>
-        public string Result {
-            get {
-                this.RaiseExceptionIfNecessary();
-                return ((string)(this.results[0]));
-            }
         }
     }
 
@@ -585,19 +442,8 @@ namespace GarraNia.WebService
     [System.ComponentModel.DesignerCategoryAttribute("code")]
     public partial class GetMenuVersionByProductCompletedEventArgs : System.ComponentModel.AsyncCompletedEventArgs {
 
-        private object[] results;
-
-        internal GetMenuVersionByProductCompletedEventArgs(object[] results, System.Exception exception, bool cancelled, object userState) :
+        internal GetMenuVersionByProductCompletedEventArgs(System.Exception exception, bool cancelled, object userState) :
                 base(exception, cancelled, userState) {
-            this.results = results;
-        }
-
-        /// <remarks/>
-        public int Result {
-            get {
-                this.RaiseExceptionIfNecessary();
-                return ((int)(this.results[0]));
-            }
         }
     }
 
@@ -607,19 +453,8 @@ namespace GarraNia.WebService
     [System.ComponentModel.DesignerCategoryAttribute("code")]
     public partial class GetPAGCodesDealerListCompletedEventArgs : System.ComponentModel.AsyncCompletedEventArgs {
 
-        private object[] results;
-
-        internal GetPAGCodesDealerListCompletedEventArgs(object[] results, System.Exception exception, bool cancelled, object userState) :
+        internal GetPAGCodesDealerListCompletedEventArgs(System.Exception exception, bool cancelled, object userState) :
                 base(exception, cancelled, userState) {
-            this.results = results;
-        }
-
-        /// <remarks/>
-        public System.Data.DataSet Result {
-            get {
-                this.RaiseExceptionIfNecessary();
-                return ((System.Data.DataSet)(this.results[0]));
-            }
         }
     }
 
@@ -629,19 +464,8 @@ namespace GarraNia.WebService
     [System.ComponentModel.DesignerCategoryAttribute("code")]
     public partial class GetPAGCodesTownsListCompletedEventArgs : System.ComponentModel.AsyncCompletedEventArgs {
 
-        private object[] results;
-
-        internal GetPAGCodesTownsListCompletedEventArgs(object[] results, System.Exception exception, bool cancelled, object userState) :
+        internal GetPAGCodesTownsListCompletedEventArgs(System.Exception exception, bool cancelled, object userState) :
                 base(exception, cancelled, userState) {
-            this.results = results;
-        }
-
-        /// <remarks/>
-        public System.Data.DataSet Result {
-            get {
-                this.RaiseExceptionIfNecessary();
-                return ((System.Data.DataSet)(this.results[0]));
-            }
         }
     }
 
@@ -651,19 +475,8 @@ namespace GarraNia.WebService
     [System.ComponentModel.DesignerCategoryAttribute("code")]
     public partial class GetPAGCountryListCompletedEventArgs : System.ComponentModel.AsyncCompletedEventArgs {
 
-        private object[] results;
-
-        internal GetPAGCountryListCompletedEventArgs(object[] results, System.Exception exception, bool cancelled, object userState) :
+        internal GetPAGCountryListCompletedEventArgs(System.Exception exception, bool cancelled, object userState) :
                 base(exception, cancelled, userState) {
-            this.results = results;
-        }
-
-        /// <remarks/>
-        public System.Data.DataSet Result {
-            get {
-                this.RaiseExceptionIfNecessary();
-                return ((System.Data.DataSet)(this.results[0]));
-            }
         }
     }
 
@@ -673,19 +486,8 @@ namespace GarraNia.WebService
     [System.ComponentModel.DesignerCategoryAttribute("code")]
     public partial class GetPDIPlusDataCompletedEventArgs : System.ComponentModel.AsyncCompletedEventArgs {
 
-        private object[] results;
-
-        internal GetPDIPlusDataCompletedEventArgs(object[] results, System.Exception exception, bool cancelled, object userState) :
+        internal GetPDIPlusDataCompletedEventArgs(System.Exception exception, bool cancelled, object userState) :
                 base(exception, cancelled, userState) {
-            this.results = results;
-        }
-
-        /// <remarks/>
-        public System.Data.DataSet Result {
-            get {
-                this.RaiseExceptionIfNecessary();
-                return ((System.Data.DataSet)(this.results[0]));
-            }
         }
     }
 
@@ -695,19 +497,8 @@ namespace GarraNia.WebService
     [System.ComponentModel.DesignerCategoryAttribute("code")]
     public partial class GetPlatformXMLDataCompletedEventArgs : System.ComponentModel.AsyncCompletedEventArgs {
 
-        private object[] results;
-
-        internal GetPlatformXMLDataCompletedEventArgs(object[] results, System.Exception exception, bool cancelled, object userState) :
+        internal GetPlatformXMLDataCompletedEventArgs(System.Exception exception, bool cancelled, object userState) :
                 base(exception, cancelled, userState) {
-            this.results = results;
-        }
-
-        /// <remarks/>
-        public System.Data.DataSet Result {
-            get {
-                this.RaiseExceptionIfNecessary();
-                return ((System.Data.DataSet)(this.results[0]));
-            }
         }
     }
 
@@ -717,19 +508,8 @@ namespace GarraNia.WebService
     [System.ComponentModel.DesignerCategoryAttribute("code")]
     public partial class GetSoftwareUpdateAppCompletedEventArgs : System.ComponentModel.AsyncCompletedEventArgs {
 
-        private object[] results;
-
-        internal GetSoftwareUpdateAppCompletedEventArgs(object[] results, System.Exception exception, bool cancelled, object userState) :
+        internal GetSoftwareUpdateAppCompletedEventArgs(System.Exception exception, bool cancelled, object userState) :
                 base(exception, cancelled, userState) {
-            this.results = results;
-        }
-
-        /// <remarks/>
-        public string Result {
-            get {
-                this.RaiseExceptionIfNecessary();
-                return ((string)(this.results[0]));
-            }
         }
     }
 
@@ -739,19 +519,8 @@ namespace GarraNia.WebService
     [System.ComponentModel.DesignerCategoryAttribute("code")]
     public partial class GetTextS19DataCompletedEventArgs : System.ComponentModel.AsyncCompletedEventArgs {
 
-        private object[] results;
-
-        internal GetTextS19DataCompletedEventArgs(object[] results, System.Exception exception, bool cancelled, object userState) :
+        internal GetTextS19DataCompletedEventArgs(System.Exception exception, bool cancelled, object userState) :
                 base(exception, cancelled, userState) {
-            this.results = results;
-        }
-
-        /// <remarks/>
-        public System.Data.DataSet Result {
-            get {
-                this.RaiseExceptionIfNecessary();
-                return ((System.Data.DataSet)(this.results[0]));
-            }
         }
     }
 
@@ -761,19 +530,8 @@ namespace GarraNia.WebService
     [System.ComponentModel.DesignerCategoryAttribute("code")]
     public partial class GetValidDeviceCompletedEventArgs : System.ComponentModel.AsyncCompletedEventArgs {
 
-        private object[] results;
-
-        internal GetValidDeviceCompletedEventArgs(object[] results, System.Exception exception, bool cancelled, object userState) :
+        internal GetValidDeviceCompletedEventArgs(System.Exception exception, bool cancelled, object userState) :
                 base(exception, cancelled, userState) {
-            this.results = results;
-        }
-
-        /// <remarks/>
-        public int Result {
-            get {
-                this.RaiseExceptionIfNecessary();
-                return ((int)(this.results[0]));
-            }
         }
     }
 
@@ -783,19 +541,8 @@ namespace GarraNia.WebService
     [System.ComponentModel.DesignerCategoryAttribute("code")]
     public partial class J2534CompletedEventArgs : System.ComponentModel.AsyncCompletedEventArgs {
 
-        private object[] results;
-
-        internal J2534CompletedEventArgs(object[] results, System.Exception exception, bool cancelled, object userState) :
+        internal J2534CompletedEventArgs(System.Exception exception, bool cancelled, object userState) :
                 base(exception, cancelled, userState) {
-            this.results = results;
-        }
-
-        /// <remarks/>
-        public byte[] Result {
-            get {
-                this.RaiseExceptionIfNecessary();
-                return ((byte[])(this.results[0]));
-            }
         }
     }
 
@@ -805,19 +552,8 @@ namespace GarraNia.WebService
     [System.ComponentModel.DesignerCategoryAttribute("code")]
     public partial class RemoveAppAndVersionByProductCompletedEventArgs : System.ComponentModel.AsyncCompletedEventArgs {
 
-        private object[] results;
-
-        internal RemoveAppAndVersionByProductCompletedEventArgs(object[] results, System.Exception exception, bool cancelled, object userState) :
+        internal RemoveAppAndVersionByProductCompletedEventArgs(System.Exception exception, bool cancelled, object userState) :
                 base(exception, cancelled, userState) {
-            this.results = results;
-        }
-
-        /// <remarks/>
-        public System.Data.DataSet Result {
-            get {
-                this.RaiseExceptionIfNecessary();
-                return ((System.Data.DataSet)(this.results[0]));
-            }
         }
     }
 
@@ -827,19 +563,8 @@ namespace GarraNia.WebService
     [System.ComponentModel.DesignerCategoryAttribute("code")]
     public partial class SetActiveDeviceStatusCompletedEventArgs : System.ComponentModel.AsyncCompletedEventArgs {
 
-        private object[] results;
-
-        internal SetActiveDeviceStatusCompletedEventArgs(object[] results, System.Exception exception, bool cancelled, object userState) :
+        internal SetActiveDeviceStatusCompletedEventArgs(System.Exception exception, bool cancelled, object userState) :
                 base(exception, cancelled, userState) {
-            this.results = results;
-        }
-
-        /// <remarks/>
-        public System.Data.DataSet Result {
-            get {
-                this.RaiseExceptionIfNecessary();
-                return ((System.Data.DataSet)(this.results[0]));
-            }
         }
     }
 
@@ -849,19 +574,8 @@ namespace GarraNia.WebService
     [System.ComponentModel.DesignerCategoryAttribute("code")]
     public partial class SetAppAndVersionByProductCompletedEventArgs : System.ComponentModel.AsyncCompletedEventArgs {
 
-        private object[] results;
-
-        internal SetAppAndVersionByProductCompletedEventArgs(object[] results, System.Exception exception, bool cancelled, object userState) :
+        internal SetAppAndVersionByProductCompletedEventArgs(System.Exception exception, bool cancelled, object userState) :
                 base(exception, cancelled, userState) {
-            this.results = results;
-        }
-
-        /// <remarks/>
-        public System.Data.DataSet Result {
-            get {
-                this.RaiseExceptionIfNecessary();
-                return ((System.Data.DataSet)(this.results[0]));
-            }
         }
     }
 
@@ -871,19 +585,8 @@ namespace GarraNia.WebService
     [System.ComponentModel.DesignerCategoryAttribute("code")]
     public partial class SetAppStatusByProductCompletedEventArgs : System.ComponentModel.AsyncCompletedEventArgs {
 
-        private object[] results;
-
-        internal SetAppStatusByProductCompletedEventArgs(object[] results, System.Exception exception, bool cancelled, object userState) :
+        internal SetAppStatusByProductCompletedEventArgs(System.Exception exception, bool cancelled, object userState) :
                 base(exception, cancelled, userState) {
-            this.results = results;
-        }
-
-        /// <remarks/>
-        public System.Data.DataSet Result {
-            get {
-                this.RaiseExceptionIfNecessary();
-                return ((System.Data.DataSet)(this.results[0]));
-            }
         }
     }
 
@@ -893,19 +596,8 @@ namespace GarraNia.WebService
     [System.ComponentModel.DesignerCategoryAttribute("code")]
     public partial class SetPAGCodeCompletedEventArgs : System.ComponentModel.AsyncCompletedEventArgs {
 
-        private object[] results;
-
-        internal SetPAGCodeCompletedEventArgs(object[] results, System.Exception exception, bool cancelled, object userState) :
+        internal SetPAGCodeCompletedEventArgs(System.Exception exception, bool cancelled, object userState) :
                 base(exception, cancelled, userState) {
-            this.results = results;
-        }
-
-        /// <remarks/>
-        public System.Data.DataSet Result {
-            get {
-                this.RaiseExceptionIfNecessary();
-                return ((System.Data.DataSet)(this.results[0]));
-            }
         }
     }
 
@@ -915,19 +607,8 @@ namespace GarraNia.WebService
     [System.ComponentModel.DesignerCategoryAttribute("code")]
     public partial class WriteSessionFileCompletedEventArgs : System.ComponentModel.AsyncCompletedEventArgs {
 
-        private object[] results;
-
-        internal WriteSessionFileCompletedEventArgs(object[] results, System.Exception exception, bool cancelled, object userState) :
+        internal WriteSessionFileCompletedEventArgs(System.Exception exception, bool cancelled, object userState) :
                 base(exception, cancelled, userState) {
-            this.results = results;
-        }
-
-        /// <remarks/>
-        public int Result {
-            get {
-                this.RaiseExceptionIfNecessary();
-                return ((int)(this.results[0]));
-            }
         }
     }
 }
