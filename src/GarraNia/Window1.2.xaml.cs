@@ -186,6 +186,7 @@ namespace GarraNia
                     {
                         UpdateInfoWindowText(res_man.GetString("TXT_FAILED_TO_COMMUNICATE", cul) + "\r\n");
                     }
+                    bSuccess = false;
                 }
                 try
                 {
@@ -453,6 +454,7 @@ namespace GarraNia
                 else
                 {
                     UpdateInfoWindowText(res_man.GetString("TXT_FAILED_TO_COMMUNICATE", cul) + "\r\n");
+                    bSuccess = false;
                 }
                 try
                 {
@@ -522,8 +524,8 @@ namespace GarraNia
                 return;
             }
 
-            using (StreamWriter sw = File.CreateText(sfd.FileName))
-                sw.Write(data);
+            using (BinaryWriter bw = new BinaryWriter(File.Create(sfd.FileName)))
+                bw.Write(data);
         }
         private void UpdateInfoWindowText(string Text)
         {
@@ -828,12 +830,12 @@ namespace GarraNia
                 fixed (byte* ByteDataPtr = ByteData)
                 {
                     int nRet = DACommsWrapper._FlashTest(ByteDataPtr, 6);
-                    if (nRet != 0)
+                    if (nRet == 0)
                     {
+                        // The value is read back from the same buffer that was passed to
+                        // _FlashTest. On an error ret stays -1.
+                        ret = *(byte*)(ByteDataPtr + 4);
                     }
-                    // The value is read back from the same buffer that was passed to _FlashTest.
-                    // It is returned whatever nRet was.
-                    ret = *(byte*)(ByteDataPtr + 4);
                 }
             }
             try
@@ -866,7 +868,7 @@ namespace GarraNia
                 int sec = 0;
                 byte[] ByteData = new byte[500];
                 DateTime curDateTime = DateTime.Now;
-                string date = curDateTime.ToString("dd/MM/yy");
+                string date = curDateTime.ToString("yy/MM/dd");
                 string time = curDateTime.ToString("HH:mm:ss");
                 System.Text.UTF8Encoding byteIt = new System.Text.UTF8Encoding();
                 Byte[] dateStr = byteIt.GetBytes(date);
@@ -1015,7 +1017,7 @@ namespace GarraNia
                 // The stream is read in chunks of up to 256 bytes, and each chunk is sent in
                 // pieces of at most 100 bytes. For example, a 256-byte chunk at 0x1E0000 goes out
                 // as 100 bytes at 0x1E0000, 100 at 0x1E0064 and 56 at 0x1E00C8.
-                int length = 256;
+                int length = Math.Min(256, BufferData.Length);
                 int x;
                 while ((BytesRead = mem.Read(BufferData, pos, length)) > 0)
                 {

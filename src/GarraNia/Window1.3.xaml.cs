@@ -91,7 +91,7 @@ namespace GarraNia
 
                     int index = 0;
 
-                    int packetSize = 256;
+                    int packetSize = Math.Min(256, BufferData.Length);
 
                     // Each pass of this loop reads up to 256 bytes back into the front of
                     // BufferData, the same array the stream wraps, then copies them to SendBuffer.
@@ -191,10 +191,9 @@ namespace GarraNia
             }
             catch (Exception ex)
             {
-                // Any exception ends the transfer and is swallowed. The caller sees only the
-                // bSuccess value reached at that point, which can be true if the failure came
-                // after a successful packet.
+                // Any exception ends the transfer and is reported to the caller as a failure.
                 string message = ex.Message;
+                bSuccess = false;
             }
             finally
             {
@@ -313,7 +312,7 @@ namespace GarraNia
 
                 int index = 0;
 
-                int packetSize = 256;
+                int packetSize = Math.Min(256, BufferData.Length);
 
 
 
@@ -393,6 +392,7 @@ namespace GarraNia
             catch (Exception ex)
             {
                 string message = ex.Message;
+                bSuccess = false;
             }
             finally
             {
@@ -484,7 +484,7 @@ namespace GarraNia
 
                 int index = 0;
 
-                int packetSize = 256;
+                int packetSize = Math.Min(256, BufferData.Length);
 
                 while ((BytesRead = mem.Read(BufferData, index, packetSize)) > 0)
                 {
@@ -553,6 +553,7 @@ namespace GarraNia
             catch (Exception ex)
             {
                 string message = ex.Message;
+                bSuccess = false;
             }
             finally
             {
@@ -693,7 +694,7 @@ namespace GarraNia
 
                     int index = 0;
 
-                    int packetSize = 256;
+                    int packetSize = Math.Min(256, BufferData.Length);
 
                     while ((BytesRead = mem.Read(BufferData, index, packetSize)) > 0)
                     {
@@ -763,6 +764,7 @@ namespace GarraNia
             catch (Exception ex)
             {
                 string message = ex.Message;
+                bSuccess = false;
             }
             finally
             {
@@ -1158,6 +1160,11 @@ namespace GarraNia
                                 byte[] UserData = new byte[free];
 
                                 ftStatus = logicPort.EEReadUserArea(UserData, ref free);
+                                if (ftStatus != FTDI.FT_STATUS.FT_OK)
+                                {
+                                    bSuccess = false;
+                                    return bSuccess;
+                                }
 
                                 byte[] bVersion = new byte[2];
                                 bVersion[0] = UserData[0];

@@ -82,6 +82,7 @@ namespace GarraNia
             // S19File is emptied before each download so that a failed fetch does not leave the
             // previous table queued.
             appClass.S19File = string.Empty;
+            s19Lookup = string.Empty;
 
             try
             {
@@ -124,6 +125,7 @@ namespace GarraNia
             appClass.currentApplication = "text character";
 
             appClass.S19File = string.Empty;
+            s19Lookup = string.Empty;
 
             try
             {
@@ -167,6 +169,7 @@ namespace GarraNia
                 appClass.currentApplication = "text DTC";
 
                 appClass.S19File = string.Empty;
+                s19Lookup = string.Empty;
 
                 try
                 {
@@ -207,6 +210,7 @@ namespace GarraNia
                 appClass.currentApplication = "text DTC index";
 
                 appClass.S19File = string.Empty;
+                s19Lookup = string.Empty;
 
                 try
                 {
@@ -247,6 +251,7 @@ namespace GarraNia
                 appClass.currentApplication = "text DTC type";
 
                 appClass.S19File = string.Empty;
+                s19Lookup = string.Empty;
 
                 try
                 {
@@ -287,6 +292,7 @@ namespace GarraNia
                 appClass.currentApplication = "text DTC type index";
 
                 appClass.S19File = string.Empty;
+                s19Lookup = string.Empty;
 
                 try
                 {
@@ -327,6 +333,7 @@ namespace GarraNia
                 appClass.currentApplication = "text ECU";
 
                 appClass.S19File = string.Empty;
+                s19Lookup = string.Empty;
 
                 try
                 {
@@ -367,6 +374,7 @@ namespace GarraNia
                 appClass.currentApplication = "text ECU index";
 
                 appClass.S19File = string.Empty;
+                s19Lookup = string.Empty;
 
                 try
                 {
@@ -413,6 +421,7 @@ namespace GarraNia
                 appClass.currentApplication = "menu text";
 
                 appClass.S19File = string.Empty;
+                s19Lookup = string.Empty;
 
                 try
                 {
@@ -458,6 +467,7 @@ namespace GarraNia
                 appClass.currentApplication = "application text";
 
                 appClass.S19File = string.Empty;
+                s19Lookup = string.Empty;
 
                 try
                 {
@@ -612,6 +622,7 @@ namespace GarraNia
                 appClass.currentApplication = "application text";
 
                 appClass.S19File = string.Empty;
+                s19String = string.Empty;
 
                 try
                 {
@@ -688,6 +699,8 @@ namespace GarraNia
                     }
 
                     appClass.S19File = string.Empty;
+                    s19String = string.Empty;
+                    s19Lookup = string.Empty;
 
                     try
                     {
@@ -1148,6 +1161,7 @@ namespace GarraNia
 
                     if (isHomeTab == false)
                         UpdateInfoWindowText(res_man.GetString("TXT_FAILED_TO_COMMUNICATE", cul) + "\r\n");
+                    flashIsOK = false;
                 }
 
                 // The handset is reset after every attempt, with 5 seconds before and after. This
@@ -1380,6 +1394,7 @@ namespace GarraNia
 
                     if (isHomeTab == false)
                         UpdateInfoWindowText(res_man.GetString("TXT_FAILED_TO_COMMUNICATE", cul) + "\r\n");
+                    flashIsOK = false;
                 }
 
                 // The handset is always reset with 5-second pauses on either side, and both flags

@@ -455,8 +455,8 @@ namespace GarraNia
 
         private void BworkerThread512_DoWork(object sender, DoWorkEventArgs e)
         {
-            // Every exception here is swallowed. The completed handler then runs as normal and
-            // re-enables the form.
+            // Any exception here ends the run with a failure line in the info window. The
+            // completed handler then runs as normal and re-enables the form.
             try
             {
                 //Runs Under BackGroundWorker
@@ -475,6 +475,7 @@ namespace GarraNia
                 this.UpdateInfoWindowText(res_man.GetString("TXT_PLEASE_ENSURE_NOT_DISCO", cul) + "\n");
 
                 //Code to delete unwanted apps
+                bool isRemovalFailed = false;
                 if (appClass.apps512ForDeletion != null)
                 {
                     // Deletions run before any flashing. A disconnect stops the deletion loop, but
@@ -526,9 +527,15 @@ namespace GarraNia
                                             System.Threading.Thread.Sleep(500);
 
                                             this.UpdateInfoWindowText("  " + res_man.GetString("TXT_FAILED", cul) + "\r\n");
+                                            isRemovalFailed = true;
                                         }
 
 
+                                    }
+                                    else
+                                    {
+                                        this.UpdateInfoWindowText(res_man.GetString("TXT_REMOVING", cul) + appClass.currentApplication + res_man.GetString("TXT_REMOVING_PLEASE_WAIT", cul) + "  " + res_man.GetString("TXT_FAILED", cul) + "\r\n");
+                                        isRemovalFailed = true;
                                     }
                                 }
                             }
@@ -536,6 +543,7 @@ namespace GarraNia
                         else
                         {
                             this.UpdateInfoWindowText("\n\n" + res_man.GetString("TXT_DEVICE_DISCONNECTED", cul) + "\n");
+                            isRemovalFailed = true;
                             break;
                         }
                     }
@@ -652,7 +660,7 @@ namespace GarraNia
                                         }
                                     }
                                     // When all ten tries return empty, this version is skipped
-                                    // silently and no failure line is written.
+                                    // and a failure line is written.
                                     if (appClass.S19File != String.Empty)
                                     {
                                         appClass.Version = System.Convert.ToInt32(appver.Key);
@@ -771,6 +779,10 @@ namespace GarraNia
                                             }
                                         }
                                     }
+                                    else
+                                    {
+                                        this.UpdateInfoWindowText(res_man.GetString("TXT_UPDATING", cul) + appClass.currentApplication + res_man.GetString("TXT_SW_PLEASE_WAIT", cul) + "  " + res_man.GetString("TXT_FAILED", cul) + "\r\n");
+                                    }
                                 }
                                 if (app.Key.ToString().ToLower().Contains("menu app"))
                                 {
@@ -805,8 +817,8 @@ namespace GarraNia
                             {
                                 while (!isV)
                                 {
-                                    // EraseSession is tried at most three times. "OK" is printed
-                                    // even when all three fail.
+                                    // EraseSession is tried at most three times. "Failed" is
+                                    // printed when all three fail.
                                     if (iRetrycnt > 2)
                                     {
                                         break;
@@ -814,7 +826,7 @@ namespace GarraNia
                                     isV = EraseSession(this, null);
                                     iRetrycnt++;
                                 }
-                                this.UpdateInfoWindowText("  " + res_man.GetString("TXT_OK", cul) + "\r\n");
+                                this.UpdateInfoWindowText("  " + (isV ? res_man.GetString("TXT_OK", cul) : res_man.GetString("TXT_FAILED", cul)) + "\r\n");
                             }
                             catch (Exception ex)
                             {
@@ -971,9 +983,9 @@ namespace GarraNia
                         System.Diagnostics.Trace.WriteLine(ex.ToString());
                     }
                 }
-                // Nothing was selected for flashing, but deletions were requested. The run reports
-                // removal success without checking each deletion's result.
-                if (iRes2 == 0 && appClass.apps512ForDeletion != null)
+                // Nothing was selected for flashing, but deletions were requested. Removal success
+                // is reported only when no deletion failed.
+                if (iRes2 == 0 && appClass.apps512ForDeletion != null && !isRemovalFailed)
                 {
                     System.Threading.Thread.Sleep(2500);
                     this.UpdateInfoWindowText(res_man.GetString("TXT_APP_REMOVAL_SUCCESS", cul) + "\n" + res_man.GetString("TXT_PLEASE_WAIT_DOTDOTDOT", cul) + "\r\n" + "\n");
@@ -1045,6 +1057,7 @@ namespace GarraNia
             catch (Exception ex)
             {
                 String st = ex.Message;
+                this.UpdateInfoWindowText(res_man.GetString("TXT_FAILED", cul) + "\r\n");
             }
         }
         #endregion

@@ -148,10 +148,9 @@ namespace GarraNia
                             }
                             Session = new byte[queryLen];
                             SessionTemp = new byte[queryLen];
-                            // This is integer division before the float is assigned. A session
-                            // under 100 bytes gives x = 0, so the check below fires on every byte
-                            // and Value can go past Maximum, where WPF clamps it.
-                            x = queryLen / 100;
+                            // This is float division, so a session under 100 bytes or not a
+                            // multiple of 100 still gives about 100 steps at most.
+                            x = queryLen / 100f;
                             currentByte = x;
 
                             this.Dispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.Background, new SendOrPostCallback(delegate
