@@ -654,7 +654,7 @@ namespace GarraNia
                     isChinese, string.Empty, txtTelephoneText.Text.Trim(), string.Empty,
                     textInfo.ToTitleCase(txtLine1Text.Text.Trim().ToLower()), 
                     textInfo.ToTitleCase(txtLine2Text.Text.Trim().ToLower()),
-                    textInfo.ToTitleCase(txtTownText.Text.Trim().ToLower()), 
+                    textInfo.ToTitleCase((appClass.isFranchised ? cbxTownText.Text : txtTownText.Text).Trim().ToLower()), 
                     textInfo.ToTitleCase(txtCountyText.Text.Trim().ToLower()), 
                     txtPostcodeText.Text.ToUpper().Trim(), 
                     textInfo.ToTitleCase(cbxCountryText.SelectedItem.ToString().Trim().ToLower()));
@@ -769,7 +769,7 @@ namespace GarraNia
               int active = 0;
               DataSet ds = _WebService.SetActiveDeviceStatus(appClass.ptbid, txtNameText.Text.Trim(), txtEmailText.Text.Trim(), 
                   txtCompanyNameText.Text.Trim(), string.Empty, string.Empty, txtTelephoneText.Text.Trim(), string.Empty, 
-                  txtLine1Text.Text.Trim(), txtLine2Text.Text.Trim(), txtTownText.Text.Trim(), txtCountyText.Text.Trim(), 
+                  txtLine1Text.Text.Trim(), txtLine2Text.Text.Trim(), (appClass.isFranchised ? cbxTownText.Text : txtTownText.Text).Trim(), txtCountyText.Text.Trim(), 
                   txtPostcodeText.Text.Trim(), cbxCountryText.SelectedItem.ToString().Trim());
               DataView dv = null;
               DataTable tbl = null;
@@ -836,12 +836,16 @@ namespace GarraNia
         catch(Exception ex)
         {
           string temp = ex.Message;
+          UpdateInfoWindowText(res_man.GetString("TXT_ERROR_ACTIVATING",cul) + appClass.currentDevice
+            + res_man.GetString("TXT_CONTACT_DA_ASSISTANCE",cul)
+            + "\n");
         }
       }
       
       /// <summary>
-      /// Sends one flash-test command to switch feedback on or off. Returns true only when byte 3
-      /// of the reply is 1. An exception, including one from the reset, gives false.
+      /// Sends one flash-test command to switch feedback on or off. Returns true only when the call
+      /// returns 0 and byte 3 of the reply is 1. An exception, including one from the reset, gives
+      /// false.
       /// </summary>
       public unsafe bool SetFeedback(bool isEnabled)
       {
@@ -925,9 +929,9 @@ namespace GarraNia
                 if (ret != 0)
                 {
                 }
-                // Byte 3 is read even when the call returns non-zero, so the result rests only on
-                // the reply byte.
-                if (*(pt + 3) == 1)
+                // Success needs a zero return and a reply byte 3 of 1; byte 3 was sent as 1, so
+                // it alone cannot show success.
+                if (ret == 0 && *(pt + 3) == 1)
                 {
                   success = true;
                 }

@@ -347,7 +347,7 @@ namespace GarraNia
                     capv = new AppClass.App.AppVers();
 
 
-                    AppClass.STApps special = new AppClass.STApps();
+                    AppClass.STApps special = null;
 
                     try
                     {
@@ -537,9 +537,9 @@ namespace GarraNia
                                 trial = kvpcapp.Value.trial
                             };
 
-                            // When trial is not -1, a second trial suffix is added on top of the
-                            // one already in the key.
-                            if (kvpcapp.Value.trial != -1)
+                            // When trial is not -1, the trial suffix is added unless the key
+                            // already carries it.
+                            if (kvpcapp.Value.trial != -1 && !stApp.Name.Contains(" (" + res_man.GetString("TXT_TRIAL", cul) + ":"))
                             {
                                 stApp.Name += " (" + res_man.GetString("TXT_TRIAL", cul) + ":" + stApp.trial + " " + res_man.GetString("TXT_USES", cul) + ")";
                             }
@@ -629,7 +629,7 @@ namespace GarraNia
                                 appClass.isBRATAVIK = false;
                             }
                             //Version512V05.03.0006
-                            if (Convert.ToInt32(menuApp.Version512.Substring(1)) > 7)
+                            if (Convert.ToInt32(menuApp.Version512.Substring(1).Split('.')[0]) > 7)
                             {
                                 // Now checks actual app menu name has V8 or higher
                                 appClass.isRTCSupported = true;
@@ -650,7 +650,7 @@ namespace GarraNia
                 }
 
                 // Show apps in trial form, or all apps if registered
-                AppClass.STApps special = new AppClass.STApps();
+                AppClass.STApps special = null;
 
                 // Versions are taken in dictionary order, and at most the first three are kept.
                 foreach (KeyValuePair<string, AppClass.App> kvp in appClass.apps)

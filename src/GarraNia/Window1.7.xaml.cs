@@ -625,6 +625,7 @@ namespace GarraNia
             catch (Exception ex)
             {
                 string macFlashError = ex.Message;
+                rc = -1;
             }
             return rc;
         }
@@ -938,7 +939,7 @@ namespace GarraNia
         /// <returns>Returns the URL of where to download the software from, or the downloads page if there is no new version</returns>
         private string AppHubVersionLatest()
         {
-            string browserString = "http://www.apphub-downloads.example/downloads/";
+            string browserString = "https://www.apphub-downloads.example/downloads/";
             string result = string.Empty;
             try
             {
@@ -964,7 +965,7 @@ namespace GarraNia
                                                     MessageBoxImage.Asterisk);
                             if (res == MessageBoxResult.Yes)
                             {
-                                browserString = "http://www.apphub-downloads.example/downloads/DAAppHub_V"
+                                browserString = "https://www.apphub-downloads.example/downloads/DAAppHub_V"
                                                 + result + ".zip";
                                 Process.Start(browserString);
                             }
