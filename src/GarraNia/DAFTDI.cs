@@ -134,6 +134,10 @@ namespace GarraNia
                     appClass.SerialNumber = vvaFtdiDeviceList[0].SerialNumber.ToString();
                     appClass.Application = vvaFtdiDeviceList[0].Description.ToString();
                 }
+                else
+                {
+                    return bResult;
+                }
 
 
                 // Open by Serial Number

@@ -370,7 +370,7 @@ namespace GarraNia
                             // Probing the "cul" value under the native key picks the branch: if it
                             // exists, the language is written beside it, otherwise under the
                             // Wow6432Node key used by 32-bit registrations on 64-bit Windows.
-                            string strCUL = Microsoft.Win32.Registry.GetValue(userCulRegIntel, "cul", "not_found").ToString();
+                            string strCUL = (Microsoft.Win32.Registry.GetValue(userCulRegIntel, "cul", "not_found") ?? "not_found").ToString();
                             bool isLanguageSaved = false;
 
                             if (strCUL != "not_found")
@@ -560,6 +560,7 @@ namespace GarraNia
            }
            catch (Exception ex)
            {
+               UpdateInfoWindowText("EEPROM FAIL");
            }
        }
        #endregion

@@ -67,6 +67,11 @@ namespace GarraNia
                 FTDI.FT_DEVICE_INFO_NODE[] ftdiDeviceList = new FTDI.FT_DEVICE_INFO_NODE[ftdiDeviceCount];
                 // Populate our device list
                 ftStatus = myFtdiDevice.GetDeviceList(ftdiDeviceList);
+                if (ftStatus != FTDI.FT_STATUS.FT_OK)
+                {
+                    if (GetInfo) { UpdateInfoWindowText("Failed to get device list (error " + ftStatus.ToString() + ")\r\n"); }
+                    return;
+                }
 
                 // Open first device in our list by serial number
                 ftStatus = myFtdiDevice.OpenBySerialNumber(ftdiDeviceList[0].SerialNumber);
@@ -89,7 +94,7 @@ namespace GarraNia
                             // Read FT232R EEPROM device data
                             ftStatus = myFtdiDevice.ReadFT232REEPROM(ft232rData);
                         }
-                        catch (FTDI.FT_EXCEPTION) { UpdateInfoWindowText("Exception thrown when calling ReadFT232REEPROM\r\n"); }///end try catch
+                        catch (FTDI.FT_EXCEPTION) { UpdateInfoWindowText("Exception thrown when calling ReadFT232REEPROM\r\n"); myFtdiDevice.Close(); return; }///end try catch
 
                         if (ftStatus != FTDI.FT_STATUS.FT_OK)
                         {
@@ -101,10 +106,12 @@ namespace GarraNia
 
 
 
-                        // In report mode the method returns here, so nothing after this point runs
-                        // unless GetInfo is false.
+                        // In report mode the EEPROM data is shown and the method returns here, so
+                        // nothing after this point runs unless GetInfo is false.
                         if (GetInfo)
                         {
+                            UpdateInfoWindowText("Serial number: " + ftdiDeviceList[0].SerialNumber + "\r\n");
+                            UpdateInfoWindowText("Description: " + ft232rData.Description + "\r\n");
                             myFtdiDevice.Close();
                             return;
                         }
@@ -200,7 +207,7 @@ namespace GarraNia
                         // Read FT232R EEPROM device data
                         ftStatus = myFtdiDevice.ReadFT232REEPROM(ft232rData);
                     }
-                    catch (FTDI.FT_EXCEPTION) { }///end try catch
+                    catch (FTDI.FT_EXCEPTION) { return false; }///end try catch
 
                     if (ftStatus != FTDI.FT_STATUS.FT_OK)
                     {
@@ -213,7 +220,7 @@ namespace GarraNia
                     //Write Data
                     ft232rData.Description = appClass.Application;
                     // The description write result is overwritten by the user-area steps below, so
-                    // only the last user-area read decides the status check.
+                    // only those steps decide the status check.
                     try
                     {
                         UpdateInfoWindowText(res_man.GetString("TXT_WRITING_TO_DEVICE_EEPROM", cul) + "\n\n");
@@ -235,8 +242,7 @@ namespace GarraNia
                         ftStatus = myFtdiDevice.EEReadUserArea(userArea, ref bufferSize);
 
                         // The user area is indexed directly from here on. A zero-length area makes
-                        // this line throw, which the catch below swallows, leaving ftStatus from
-                        // the earlier read.
+                        // this line throw, and the catch below returns false.
                         byte[] softwareVerionID = { userArea[0], userArea[1] };
                         bool isRemoteApplicationUpdated = false;
                         byte[] updatedFTD2XXSector = new byte[20];
@@ -250,7 +256,7 @@ namespace GarraNia
                             isRemoteApplicationUpdated = true;
                         }
 
-                        if (isWrite)
+                        if (isWrite && ftStatus == FTDI.FT_STATUS.FT_OK)
                         {
                             int tempVersion = AppVersion;
 
@@ -263,7 +269,7 @@ namespace GarraNia
                             else
                             {
                                 // A negative version makes Convert.ToByte throw OverflowException.
-                                // The catch below absorbs it, and nothing is written.
+                                // The catch below returns false, and the user area is not written.
                                 userArea[0] = 0;
                                 userArea[1] = System.Convert.ToByte(tempVersion);
                             }
@@ -285,14 +291,15 @@ namespace GarraNia
                             ftStatus = myFtdiDevice.EEWriteUserArea(userArea);
                         }
 
-                        // This read-back is what sets ftStatus for the check below. A failed write
-                        // followed by a good read still passes.
+                        // This read-back sets ftStatus for the check below only after a good
+                        // read and write, so a failed write still fails the check.
                         byte[] readBuffer = new byte[bufferSize];
-                        ftStatus = myFtdiDevice.EEReadUserArea(readBuffer, ref bufferSize);
+                        if (ftStatus == FTDI.FT_STATUS.FT_OK) { ftStatus = myFtdiDevice.EEReadUserArea(readBuffer, ref bufferSize); }
                     }
                     catch (System.Exception ex)
                     {
                         string error = ex.Message;
+                        return false;
                     }
 
 
@@ -332,7 +339,7 @@ namespace GarraNia
             catch (Exception ex)
             {
                 string error = ex.Message;
-
+                return false;
             }
 
             finally
@@ -341,8 +348,7 @@ namespace GarraNia
                 // closed on every path out of the try.
                 myFtdiDevice.Close();
             }
-            // Any path that falls through the try, including after a caught exception, returns
-            // true.
+            // Any path that falls through the try returns true; a caught exception returns false.
             result = true;
 
             return result;
@@ -397,7 +403,7 @@ namespace GarraNia
                         // Read FT232R EEPROM device data
                         ftStatus = myFtdiDevice.ReadFT232REEPROM(ft232rData);
                     }
-                    catch (FTDI.FT_EXCEPTION) { }///end try catch
+                    catch (FTDI.FT_EXCEPTION) { return false; }///end try catch
 
                     if (ftStatus != FTDI.FT_STATUS.FT_OK)
                     {
@@ -436,7 +442,7 @@ namespace GarraNia
                             isRemoteApplicationUpdated = true;
                         }
 
-                        if (isWrite)
+                        if (isWrite && ftStatus == FTDI.FT_STATUS.FT_OK)
                         {
                             // The version split below matches SetFTDI, for example 0x0123 becomes
                             // 0x01, 0x23.
@@ -469,11 +475,12 @@ namespace GarraNia
                         }
 
                         byte[] readBuffer = new byte[bufferSize];
-                        ftStatus = myFtdiDevice.EEReadUserArea(readBuffer, ref bufferSize);
+                        if (ftStatus == FTDI.FT_STATUS.FT_OK) { ftStatus = myFtdiDevice.EEReadUserArea(readBuffer, ref bufferSize); }
                     }
                     catch (System.Exception ex)
                     {
                         string error = ex.Message;
+                        return false;
                     }
 
 
@@ -510,7 +517,7 @@ namespace GarraNia
             catch (Exception ex)
             {
                 string error = ex.Message;
-
+                return false;
             }
 
             finally
@@ -578,8 +585,7 @@ namespace GarraNia
                 ClearInfoWindowText();
                 DoEvents();
                 UpdateInfoWindowText(res_man.GetString("TXT_DEVICE_UPDATE_SUCCESS", cul) + "\r\n\n" + res_man.GetString("TXT_DEVICE_RESTART", cul));
-                // Cycling the port makes the device re-enumerate. This handle is not closed in
-                // this method.
+                // Cycling the port makes the device re-enumerate. The handle is closed below.
                 ftStatus = myFtdiDevice.CyclePort();
                 result = true;
             }
@@ -587,6 +593,10 @@ namespace GarraNia
             {
                 string error = ex.Message;
                 result = false;
+            }
+            finally
+            {
+                myFtdiDevice.Close();
             }
 
             return result;
@@ -644,11 +654,11 @@ namespace GarraNia
             catch (Exception ex)
             {
                 System.Diagnostics.Trace.WriteLine(ex.ToString());
+                return result;
             }
 
 
-            // Reaching this point after an exception still sets the result to true. Only the early
-            // status returns above give false.
+            // Only the early status returns above and a caught exception give false.
             result = true;
 
             return result;
@@ -923,6 +933,10 @@ namespace GarraNia
                             appClass.isWebserviceAvailable = false; // we had no connection so exit!
                             return;
                         }
+                        catch (System.Web.Services.Protocols.SoapException)
+                        {
+                            return;
+                        }
 
                         if (datasetBannerData != null)
                         {
@@ -932,13 +946,14 @@ namespace GarraNia
                         if (tableBannerData != null)
                         { viewBannerData = tableBannerData.DefaultView; }
 
-                        // Adverts are keyed by row position from 0. ContainsKey keeps a repeated
-                        // index from throwing on Add.
+                        // Adverts are keyed from 0 in row order, skipping rows without an image.
+                        // ContainsKey keeps a repeated index from throwing on Add.
                         int i = 0;
                         if (viewBannerData != null)
                         {
                             foreach (DataRowView drviewBannerData in viewBannerData)
                             {
+                                if (drviewBannerData["Image"] == DBNull.Value) { continue; }
                                 AppClass.Adverts ad = new AppClass.Adverts();
                                 ad.image = (byte[])drviewBannerData["Image"];
                                 ad.text = drviewBannerData["Text"].ToString();
@@ -975,20 +990,22 @@ namespace GarraNia
                                 stream.Flush();
                             }
                             // If iImage matches no key (for example, with no adverts), stream
-                            // keeps its previous value. A null stream then makes EndInit throw,
-                            // which is caught below.
+                            // keeps its previous value. While it is still null no image is set.
                             stream = new MemoryStream(kvp.Value.image);
                             advertText1.Text = kvp.Value.text;
                             advertTitle1.Text = kvp.Value.title;
                         }
                     }
 
-                    BitmapImage bmp = new BitmapImage();
-                    bmp.BeginInit();
-                    bmp.StreamSource = stream;
-                    bmp.EndInit();
+                    if (stream != null)
+                    {
+                        BitmapImage bmp = new BitmapImage();
+                        bmp.BeginInit();
+                        bmp.StreamSource = stream;
+                        bmp.EndInit();
 
-                    advertImage1.Source = bmp;
+                        advertImage1.Source = bmp;
+                    }
                     // The index wraps to 0 after the last advert. With 3 adverts it cycles 0, 1,
                     // 2, 0.
                     if (appClass.iImage < appClass.adverts.Count - 1)
