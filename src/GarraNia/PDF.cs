@@ -45,10 +45,10 @@ namespace GarraNia
             {
                 // The 64-bit registry view is checked first, then the Wow6432Node copy. Any
                 // registry error, or a missing value in both places, falls back to en-US.
-                CultureString = Microsoft.Win32.Registry.GetValue(regpath, "cul", "not_found").ToString();
+                CultureString = (Microsoft.Win32.Registry.GetValue(regpath, "cul", "not_found") ?? "not_found").ToString();
                 if (CultureString == "not_found")
                 {
-                    CultureString = Microsoft.Win32.Registry.GetValue(regbit632, "cul", "not_found").ToString();
+                    CultureString = (Microsoft.Win32.Registry.GetValue(regbit632, "cul", "not_found") ?? "not_found").ToString();
                 }
                 if (CultureString == "not_found")
                 {
@@ -69,10 +69,12 @@ namespace GarraNia
         private void DrawImage(XGraphics gfx, int number, string imagePath, int x, int y)
         {
             // XImage.FromFile throws if the image file is missing.
-            XImage image = XImage.FromFile(imagePath);
-            // Left position in point
+            using (XImage image = XImage.FromFile(imagePath))
+            {
+                // Left position in point
 
-            gfx.DrawImage(image, x, y);
+                gfx.DrawImage(image, x, y);
+            }
         }
         //====================================================================================
         private void DrawText(PdfPage page, XGraphics gfx, int verticalPos, int horizontalPos, bool isBold, string text)
@@ -220,7 +222,7 @@ namespace GarraNia
             XFont fontText = new XFont("Arial", 12, XFontStyleEx.Underline);
 
             // Any exception here, including a missing logo image or a bad slot number, ends the
-            // report with nothing saved and no message shown.
+            // report with nothing saved and is passed on, so the caller shows the PDF error.
             try
             {
                 DataView dv = new DataView();
@@ -367,6 +369,7 @@ namespace GarraNia
                             DrawText(page, gfx, currentPosition, Distance, false, pair.Value.distance, 10);
                         }
 
+                        string statusText = pair.Value.dtcStatus;
                         if (pair.Value.dtcStatus != string.Empty)
                         {
                             // These status codes are compared as whole strings before the
@@ -374,29 +377,28 @@ namespace GarraNia
                             // case and "01235" would never be matched.
                             if (pair.Value.dtcStatus == "03" || pair.Value.dtcStatus == "01235")    // combined status values shown as permanent
                             {
-                                // The translated text is written back into the shared dtcInfo
-                                // entry, so anything reading the status afterwards sees the label
-                                // rather than the code.
-                                pair.Value.dtcStatus = res_man.GetString("TXT_PERMANENT", cul);
+                                // The translated text goes into a local copy, so the shared dtcInfo
+                                // entry keeps the status code for later reports and readers.
+                                statusText = res_man.GetString("TXT_PERMANENT", cul);
                             }
                             else
                             {
                                 switch (pair.Value.dtcStatus[0])
                                 {
                                     case '3':
-                                        pair.Value.dtcStatus = res_man.GetString("TXT_INTERMITTENT", cul);
+                                        statusText = res_man.GetString("TXT_INTERMITTENT", cul);
                                         break;
                                     case '2':
-                                        pair.Value.dtcStatus = res_man.GetString("TXT_TEMPORARY", cul);
+                                        statusText = res_man.GetString("TXT_TEMPORARY", cul);
                                         break;
                                     case '5':
-                                        pair.Value.dtcStatus = res_man.GetString("TXT_HISTORIC", cul);
+                                        statusText = res_man.GetString("TXT_HISTORIC", cul);
                                         break;
                                     case '7':
-                                        pair.Value.dtcStatus = res_man.GetString("TXT_WARNING_LAMP", cul);
+                                        statusText = res_man.GetString("TXT_WARNING_LAMP", cul);
                                         break;
                                     default:
-                                        pair.Value.dtcStatus = "";
+                                        statusText = "";
                                         break;
                                 }
                             }
@@ -405,13 +407,13 @@ namespace GarraNia
                         // The comparison is against the translated label, so it must use the same
                         // culture as the switch above. The warning lamp label is drawn at 9
                         // points, presumably so the longer text fits the 60-point status column.
-                        if (pair.Value.dtcStatus != res_man.GetString("TXT_WARNING_LAMP", cul))
+                        if (statusText != res_man.GetString("TXT_WARNING_LAMP", cul))
                         {
-                            DrawText(page, gfx, currentPosition, Status - 2, false, pair.Value.dtcStatus, 10);      // minus 2 to make Status column stand out to user
+                            DrawText(page, gfx, currentPosition, Status - 2, false, statusText, 10);      // minus 2 to make Status column stand out to user
                         }
                         else
                         {
-                            DrawText(page, gfx, currentPosition, Status - 2, false, pair.Value.dtcStatus, 9);
+                            DrawText(page, gfx, currentPosition, Status - 2, false, statusText, 9);
                         }
 
                         foreach (string s in dtcDescr)
@@ -463,6 +465,7 @@ namespace GarraNia
             }
             catch (Exception e1)
             {
+                throw;
             }
         }
         //====================================================================================

@@ -26,8 +26,8 @@ namespace GarraNia
                 txtSlot4Registration.Text = txtSlot4Registration.Text.ToUpper();
                 // The steps are ordered: the blocks are saved, decoded, printed, and then saved
                 // per vehicle under the upper-cased VIN and registration. Clearing the slot's
-                // buffer last keeps each download from adding to earlier data. A failure at any
-                // step is swallowed, and the buffer is left uncleared.
+                // buffer last keeps each download from adding to earlier data. Each step shows its
+                // own error; only DTC_save_blocks_used throws, before anything is decoded.
                 DTC_save_blocks_used(4);
                 DecodeDTCBlock(4);
                 PrintDTCs(4);
@@ -72,6 +72,9 @@ namespace GarraNia
 
         sender, RoutedEventArgs e)
         {
+                // GotFocus bubbles up from every text box and button inside the tab, so only focus
+                // on the tab itself refreshes it. eraseDTC_trace calls this with no event.
+                if (e != null && e.OriginalSource != sender) { return; }
                 // Device reading only happens when printouts are enabled; the status label is
                 // cleared again once the synchronous read returns.
                 if (appClass.isDTCPrintout)

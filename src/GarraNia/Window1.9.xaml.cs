@@ -47,16 +47,15 @@ namespace GarraNia
                             // and the same substitution is stored in dtcInfo.
                             txtSlot1VIN.Text = txtSlot1VIN.Text.Replace("?", "x");
                             // A 255 in any date byte marks the slot as having no timestamp. In
-                            // that case the date text and dtcInfo date and time are left
-                            // unchanged.
-                            if ((tempDate[0] != 255) && (tempDate[1] != 255) && (tempDate[2] != 255))
+                            // that case, or when the bytes do not parse as a date and time, the
+                            // date text and dtcInfo date and time are left unchanged and the rest
+                            // of the slot is still filled in. The date is rebuilt as a string and
+                            // parsed with the current culture, so the byte order is read according
+                            // to the locale's date order.
+                            if ((tempDate[0] != 255) && (tempDate[1] != 255) && (tempDate[2] != 255)
+                                && DateTime.TryParse(tempDate[0] + "/" + tempDate[1] + "/" + tempDate[2], out DateTime tempDate1)
+                                && DateTime.TryParse(tempTime[0] + ":" + tempTime[1] + ":" + tempTime[2], out DateTime tempTime1))
                             {
-                                // The date is rebuilt as a string and parsed with the current
-                                // culture, so the byte order is read according to the locale's
-                                // date order. Values that do not form a valid date throw, the rest
-                                // of this case is skipped, and the catch hides the error.
-                                DateTime tempDate1 = Convert.ToDateTime(tempDate[0] + "/" + tempDate[1] + "/" + tempDate[2]);
-                                DateTime tempTime1 = Convert.ToDateTime(tempTime[0] + ":" + tempTime[1] + ":" + tempTime[2]);
                                 txtSlot1Date.Text = tempDate1.ToShortDateString() + " " + tempTime1.ToShortTimeString();
                                 appClass.dtcInfo[1].date = tempDate1.ToShortDateString();
                                 appClass.dtcInfo[1].time = tempTime1.ToShortTimeString();
@@ -81,10 +80,10 @@ namespace GarraNia
 
                             txtSlot2VIN.Text = (BytesToAscii(tempVIN));
                             txtSlot2VIN.Text = txtSlot2VIN.Text.Replace("?", "x");
-                            if ((tempDate[0] != 255) && (tempDate[1] != 255) && (tempDate[2] != 255))
+                            if ((tempDate[0] != 255) && (tempDate[1] != 255) && (tempDate[2] != 255)
+                                && DateTime.TryParse(tempDate[0] + "/" + tempDate[1] + "/" + tempDate[2], out DateTime tempDate1)
+                                && DateTime.TryParse(tempTime[0] + ":" + tempTime[1] + ":" + tempTime[2], out DateTime tempTime1))
                             {
-                                DateTime tempDate1 = Convert.ToDateTime(tempDate[0] + "/" + tempDate[1] + "/" + tempDate[2]);
-                                DateTime tempTime1 = Convert.ToDateTime(tempTime[0] + ":" + tempTime[1] + ":" + tempTime[2]);
                                 txtSlot2Date.Text = tempDate1.ToShortDateString() + " " + tempTime1.ToShortTimeString();
                                 appClass.dtcInfo[2].date = tempDate1.ToShortDateString();
                                 appClass.dtcInfo[2].time = tempTime1.ToShortTimeString();
@@ -107,10 +106,10 @@ namespace GarraNia
 
                             txtSlot3VIN.Text = (BytesToAscii(tempVIN));
                             txtSlot3VIN.Text = txtSlot3VIN.Text.Replace("?", "x");
-                            if ((tempDate[0] != 255) && (tempDate[1] != 255) && (tempDate[2] != 255))
+                            if ((tempDate[0] != 255) && (tempDate[1] != 255) && (tempDate[2] != 255)
+                                && DateTime.TryParse(tempDate[0] + "/" + tempDate[1] + "/" + tempDate[2], out DateTime tempDate1)
+                                && DateTime.TryParse(tempTime[0] + ":" + tempTime[1] + ":" + tempTime[2], out DateTime tempTime1))
                             {
-                                DateTime tempDate1 = Convert.ToDateTime(tempDate[0] + "/" + tempDate[1] + "/" + tempDate[2]);
-                                DateTime tempTime1 = Convert.ToDateTime(tempTime[0] + ":" + tempTime[1] + ":" + tempTime[2]);
                                 txtSlot3Date.Text = tempDate1.ToShortDateString() + " " + tempTime1.ToShortTimeString();
                                 appClass.dtcInfo[3].date = tempDate1.ToShortDateString();
                                 appClass.dtcInfo[3].time = tempTime1.ToShortTimeString();
@@ -133,10 +132,10 @@ namespace GarraNia
 
                             txtSlot4VIN.Text = (BytesToAscii(tempVIN));
                             txtSlot4VIN.Text = txtSlot4VIN.Text.Replace("?", "x");
-                            if ((tempDate[0] != 255) && (tempDate[1] != 255) && (tempDate[2] != 255))
+                            if ((tempDate[0] != 255) && (tempDate[1] != 255) && (tempDate[2] != 255)
+                                && DateTime.TryParse(tempDate[0] + "/" + tempDate[1] + "/" + tempDate[2], out DateTime tempDate1)
+                                && DateTime.TryParse(tempTime[0] + ":" + tempTime[1] + ":" + tempTime[2], out DateTime tempTime1))
                             {
-                                DateTime tempDate1 = Convert.ToDateTime(tempDate[0] + "/" + tempDate[1] + "/" + tempDate[2]);
-                                DateTime tempTime1 = Convert.ToDateTime(tempTime[0] + ":" + tempTime[1] + ":" + tempTime[2]);
                                 txtSlot4Date.Text = tempDate1.ToShortDateString() + " " + tempTime1.ToShortTimeString();
                                 appClass.dtcInfo[4].date = tempDate1.ToShortDateString();
                                 appClass.dtcInfo[4].time = tempTime1.ToShortTimeString();
@@ -159,10 +158,10 @@ namespace GarraNia
 
                             txtSlot5VIN.Text = (BytesToAscii(tempVIN));
                             txtSlot5VIN.Text = txtSlot5VIN.Text.Replace("?", "x");
-                            if ((tempDate[0] != 255) && (tempDate[1] != 255) && (tempDate[2] != 255))
+                            if ((tempDate[0] != 255) && (tempDate[1] != 255) && (tempDate[2] != 255)
+                                && DateTime.TryParse(tempDate[0] + "/" + tempDate[1] + "/" + tempDate[2], out DateTime tempDate1)
+                                && DateTime.TryParse(tempTime[0] + ":" + tempTime[1] + ":" + tempTime[2], out DateTime tempTime1))
                             {
-                                DateTime tempDate1 = Convert.ToDateTime(tempDate[0] + "/" + tempDate[1] + "/" + tempDate[2]);
-                                DateTime tempTime1 = Convert.ToDateTime(tempTime[0] + ":" + tempTime[1] + ":" + tempTime[2]);
                                 txtSlot5Date.Text = tempDate1.ToShortDateString() + " " + tempTime1.ToShortTimeString();
                                 appClass.dtcInfo[5].date = tempDate1.ToShortDateString();
                                 appClass.dtcInfo[5].time = tempTime1.ToShortTimeString();
@@ -190,7 +189,7 @@ namespace GarraNia
         /// <summary>
         /// Stores or updates the VIN-to-registration pair in Vehicle.xml beside the executable. The
         /// root is VIN_Registration, and each Vehicle element holds a VIN followed by a
-        /// Registration. Errors are swallowed.
+        /// Registration. An error is shown in a dialog.
         /// </summary>
         public void SaveVehicleXML(string vin, string registration)
         {
@@ -221,8 +220,8 @@ namespace GarraNia
 
                 doc.Load(path + "\\Vehicle.xml");
                 // LoadVehicleXML returns an empty string when the VIN is not found. So a known VIN
-                // with a different registration is updated in place, and every other case falls
-                // through to adding a new Vehicle entry.
+                // with a different registration is updated in place, a new VIN with a registration
+                // gets a new Vehicle entry, and a pair already saved is left as it is.
                 string tempReg = LoadVehicleXML(vin);
                 
                 if (tempReg != registration && tempReg != string.Empty)
@@ -243,7 +242,7 @@ namespace GarraNia
                         }
                     }
                 }
-                else
+                else if (tempReg != registration)
                 {
                     XmlElement vehicleElement;
                     vehicleElement = doc.CreateElement("Vehicle");
@@ -268,6 +267,7 @@ namespace GarraNia
             catch (Exception ex)
             {
                 string exception = ex.Message;
+                System.Windows.MessageBox.Show(exception, "BRATAVIK SST App Hub", MessageBoxButton.OK, MessageBoxImage.Error);
             }
         }
 
@@ -472,6 +472,7 @@ namespace GarraNia
 
                 byte[] txMessage = new byte[300];
                 byte[] rxMessage = new byte[300];
+                bool isErased = false;
 
                 try
                 {
@@ -530,6 +531,7 @@ namespace GarraNia
                                 int status = DACommsWrapper._FlashTest(txPtr, 2);
 
                                 if (status != 0) { UpdateInfoWindowText("USB error" + "\r\n"); }
+                                else { isErased = true; }
                             }
                         }
                     }
@@ -544,12 +546,14 @@ namespace GarraNia
                     appClass.isDAVINAHostConfigureOK = false;
                     appClass.isListDevicesOK = false;
 
-                    // Success is reported whether or not the USB send failed. A USB failure is
-                    // written only to the info window.
-                    lblDTCInformation.Content = res_man.GetString("TXT_ERASING_SAVED_DTC", cul) + slotNum.ToString() + " - " + res_man.GetString("TXT_OK", cul);
+                    // Success is reported only when the erase command was sent. Otherwise the
+                    // label and a dialog show the error, and the info window tells whether the
+                    // connection or the USB send failed.
+                    lblDTCInformation.Content = res_man.GetString("TXT_ERASING_SAVED_DTC", cul) + slotNum.ToString() + " - " + res_man.GetString(isErased ? "TXT_OK" : "TXT_ERROR", cul);
                     
                     Thread.Sleep(2000);
-                    System.Windows.MessageBox.Show(res_man.GetString("TXT_SAVED_DTC", cul) + slotNum.ToString() + res_man.GetString("TXT_ERASED_SUCCESS", cul) + "\n", "BRATAVIK SST App Hub", MessageBoxButton.OK, MessageBoxImage.Information);
+                    if (isErased) { System.Windows.MessageBox.Show(res_man.GetString("TXT_SAVED_DTC", cul) + slotNum.ToString() + res_man.GetString("TXT_ERASED_SUCCESS", cul) + "\n", "BRATAVIK SST App Hub", MessageBoxButton.OK, MessageBoxImage.Information); }
+                    else { System.Windows.MessageBox.Show(res_man.GetString("TXT_ERASING_SAVED_DTC", cul) + slotNum.ToString() + " - " + res_man.GetString("TXT_ERROR", cul) + "\n", "BRATAVIK SST App Hub", MessageBoxButton.OK, MessageBoxImage.Error); }
                     #endregion
                 }
                 catch (Exception)
@@ -699,10 +703,11 @@ namespace GarraNia
             catch (Exception)
             {
                 lblDTCInformation.Content = res_man.GetString("TXT_CREATE_SAVED_DTC", cul) + dtcSlotNumber.ToString() + res_man.GetString("TXT_PDF_ERROR", cul);
+                System.Windows.MessageBox.Show(lblDTCInformation.Content.ToString(), "BRATAVIK SST App Hub", MessageBoxButton.OK, MessageBoxImage.Error);
             }
 
             // This clears the status label straight away, so the success or error message above is
-            // never seen for long.
+            // never seen for long; a failure is also shown in a dialog.
             lblDTCInformation.Content = string.Empty;
         }
 
@@ -868,6 +873,7 @@ namespace GarraNia
             catch (Exception)
             {
                 lblDTCInformation.Content = res_man.GetString("TXT_DECODING_SAVED_DTC", cul) + slotNum.ToString() + res_man.GetString("TXT_INFORMATION_ERROR", cul);
+                return;
             }
             lblDTCInformation.Content = res_man.GetString("TXT_DECODING_SAVED_DTC", cul) + slotNum.ToString() + res_man.GetString("TXT_INFORMATION_OK", cul);
         }
