@@ -830,12 +830,12 @@ namespace GarraNia
                 fixed (byte* ByteDataPtr = ByteData)
                 {
                     int nRet = DACommsWrapper._FlashTest(ByteDataPtr, 6);
-                    if (nRet == 0)
+                    if (nRet != 0)
                     {
-                        // The value is read back from the same buffer that was passed to
-                        // _FlashTest. On an error ret stays -1.
-                        ret = *(byte*)(ByteDataPtr + 4);
                     }
+                    // The value is read back from the same buffer that was passed to _FlashTest.
+                    // It is returned whatever nRet was.
+                    ret = *(byte*)(ByteDataPtr + 4);
                 }
             }
             try
