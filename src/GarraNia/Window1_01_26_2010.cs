@@ -219,8 +219,7 @@ namespace GarraNia
 
                     //Write Data
                     ft232rData.Description = appClass.Application;
-                    // The description write result is overwritten by the user-area steps below, so
-                    // only those steps decide the status check.
+                    // A failed description write returns false before the user area is touched.
                     try
                     {
                         UpdateInfoWindowText(res_man.GetString("TXT_WRITING_TO_DEVICE_EEPROM", cul) + "\n\n");
@@ -229,7 +228,9 @@ namespace GarraNia
                     }
                     catch (FTDI.FT_EXCEPTION)
                     {
+                        return false;
                     }///end try catch in the description write
+                    if (ftStatus != FTDI.FT_STATUS.FT_OK) { return false; }
 
                     try
                     {
@@ -421,7 +422,9 @@ namespace GarraNia
                     }
                     catch (FTDI.FT_EXCEPTION)
                     {
+                        return false;
                     }///end try catch in the description write
+                    if (ftStatus != FTDI.FT_STATUS.FT_OK) { return false; }
 
                     try
                     {
