@@ -165,9 +165,10 @@ namespace GarraNia
         }
 
         /// <summary>
-        /// Lists and host-configures the device as eraseDTC_trace does, keeping a link that is
+        /// Lists and host-configures the device for the DTC erase and read, keeping a link that is
         /// already open: listing is tried once, then up to 100 more times 250 ms apart, and host
-        /// configuration up to 5 times 250 ms apart. Returns whether the link is configured.
+        /// configuration (0 is success) up to 5 times 250 ms apart. Returns whether the link is
+        /// configured.
         /// </summary>
         private bool ConnectDTCDevice()
         {

@@ -329,50 +329,7 @@ namespace GarraNia
 
             try
             {
-                #region List Devices
-                // The device is listed only when the flag is not already set. It is tried once,
-                // then up to 100 more times 250 ms apart, about 25 seconds at most.
-                if (!appClass.isListDevicesOK)
-                {
-                    if (DACommsWrapper._ListDevices() == 1u)
-                    {
-                        appClass.isListDevicesOK = true;
-                    }
-                    else
-                    {
-                        for (int i = 0; i < 100; i++)
-                        {
-                            if (DACommsWrapper._ListDevices() == 1u)
-                            {
-                                appClass.isListDevicesOK = true;
-                                break;
-                            }
-
-                            Thread.Sleep(250);
-                        }
-                    }
-                }
-                #endregion
-                #region Host Configure
-                if (appClass.isListDevicesOK)
-                {
-                    // Host configuration succeeds on a return of 0 and is tried up to 5 times, 250
-                    // ms apart.
-                    if (!appClass.isDAVINAHostConfigureOK)
-                    {
-                        int i = 0;
-                        if (!appClass.isDAVINAHostConfigureOK)
-                        {
-                            while (i < 5)
-                            {
-                                if (DACommsWrapper._HostConfigure((uint)0) == 0) { appClass.isDAVINAHostConfigureOK = true; break; }
-                                i++;
-                                Thread.Sleep(250);
-                            }
-                        }
-                    }
-                }
-                #endregion
+                ConnectDTCDevice();
 
                 #region Sending
                 if (appClass.isDAVINAHostConfigureOK)
@@ -476,47 +433,7 @@ namespace GarraNia
 
                 try
                 {
-                    #region List Devices
-                    if (!appClass.isListDevicesOK)
-                    {
-                        if (DACommsWrapper._ListDevices() == 1u)
-                        {
-                            appClass.isListDevicesOK = true;
-                        }
-                        else
-                        {
-                            for (int i = 0; i < 100; i++)
-                            {
-                                if (DACommsWrapper._ListDevices() == 1u)
-                                {
-                                    appClass.isListDevicesOK = true;
-                                    break;
-                                }
-
-                                Thread.Sleep(250);
-                            }
-                        }
-                    }
-                    #endregion
-
-                    #region Host Configure
-                    if (appClass.isListDevicesOK)
-                    {
-                        if (!appClass.isDAVINAHostConfigureOK)
-                        {
-                            int i = 0;
-                            if (!appClass.isDAVINAHostConfigureOK)
-                            {
-                                while (i < 5)
-                                {
-                                    if (DACommsWrapper._HostConfigure((uint)0) == 0) { appClass.isDAVINAHostConfigureOK = true; break; }
-                                    i++;
-                                    Thread.Sleep(250);
-                                }
-                            }
-                        }
-                    }
-                    #endregion
+                    ConnectDTCDevice();
 
                     #region Sending
                     if (appClass.isDAVINAHostConfigureOK)
