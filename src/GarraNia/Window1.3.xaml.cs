@@ -1153,13 +1153,13 @@ namespace GarraNia
                             try
                             {
                                 uint free = 0;
-                                logicPort.EEUserAreaSize(ref free);
+                                ftStatus = logicPort.EEUserAreaSize(ref free);
                                 // The user area is assumed to hold at least 3 bytes: bytes 0-1 are
                                 // the version and byte 2 is the validation marker. A smaller area
                                 // throws, and the catch returns false.
                                 byte[] UserData = new byte[free];
 
-                                ftStatus = logicPort.EEReadUserArea(UserData, ref free);
+                                if (ftStatus == FTDI.FT_STATUS.FT_OK) { ftStatus = logicPort.EEReadUserArea(UserData, ref free); }
                                 if (ftStatus != FTDI.FT_STATUS.FT_OK)
                                 {
                                     bSuccess = false;
