@@ -31,7 +31,7 @@ using XmlNodeType = System.Xml.XmlNodeType;
 namespace GarraNia
 {
     /// <summary>
-    /// Interaction logic for MainWindow.xaml
+    /// Window1's nested types, enums and delegate, and its shared buffers.
     /// </summary>
     public partial class Window1 : Window, IProgressContext
     {
