@@ -39,12 +39,12 @@ namespace DA.Utility
         // Returns the next data record: its load address and its data bytes (without the byte
         // count, address and checksum). False at the end of the file or when no file is open.
         // A malformed data record or a wrong checksum throws a FormatException.
-        // b is the record type: 1, 2 or 3 (S1, S2, S3), so the address was b + 1 bytes long.
-        public bool GetHexData(out uint address, out byte[] data, out byte b)
+        // recordType is 1, 2 or 3 (S1, S2, S3), so the address was recordType + 1 bytes long.
+        public bool GetHexData(out uint address, out byte[] data, out byte recordType)
         {
             address = 0;
             data = null;
-            b = 0;
+            recordType = 0;
             string line;
             while (reader != null && (line = reader.ReadLine()) != null)
             {
@@ -68,7 +68,7 @@ namespace DA.Utility
                     address = (address << 8) | bytes[i];
                 data = new byte[bytes.Length - addressLength - 2];
                 Array.Copy(bytes, 1 + addressLength, data, 0, data.Length);
-                b = type;
+                recordType = type;
                 return true;
             }
             return false;

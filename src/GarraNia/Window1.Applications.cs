@@ -399,7 +399,7 @@ namespace GarraNia
 							{
 								this.tabHome.IsSelected = true;
 								this.appClass.isSendingFeedback = true;
-								this.DisableForm(false);
+								this.EnableForm(false);
 								this.progressBarHome.Visibility = Visibility.Visible;
 								this.appClass.isFeedbackSent = true;
 								this.txtBlockHome.Visibility = Visibility.Visible;

@@ -478,10 +478,10 @@ namespace GarraNia
                         {
                             UInt32 address;
                             byte[] payload = new byte[500];
-                            byte byte_count;
+                            byte type;
                             string versStr = "N/A";
                             int cnt = 0;
-                            while (theHexFile.GetHexData(out address, out payload, out byte_count))
+                            while (theHexFile.GetHexData(out address, out payload, out type))
                             {
                                 cnt++;
                                 if (cnt == 1)

@@ -676,19 +676,19 @@ namespace GarraNia
         private void button5_Click(object sender, RoutedEventArgs e)
         {
             BackgroundWorker bworkerFTD2XXReadEEPROM = new BackgroundWorker();
-            bworkerFTD2XXReadEEPROM.RunWorkerCompleted += new RunWorkerCompletedEventHandler(BgWorker_RunWorkerCompleted);
-            bworkerFTD2XXReadEEPROM.DoWork += new DoWorkEventHandler(BgWorker_DoWork);
+            bworkerFTD2XXReadEEPROM.RunWorkerCompleted += new RunWorkerCompletedEventHandler(readBgWorker_RunWorkerCompleted);
+            bworkerFTD2XXReadEEPROM.DoWork += new DoWorkEventHandler(readBgWorker_DoWork);
             bworkerFTD2XXReadEEPROM.RunWorkerAsync();
 
         }
 
-        private void BgWorker_DoWork(object sender, DoWorkEventArgs e)
+        private void readBgWorker_DoWork(object sender, DoWorkEventArgs e)
         {
             // true selects report-only mode. The EEPROM is read and closed without any write.
             GetFTDI_EEPROM_DeviceInfo(true);
         }
 
-        private void BgWorker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
+        private void readBgWorker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
         }
 
@@ -847,7 +847,7 @@ namespace GarraNia
 
                 // This runs whether or not a session was found, so the registration fields are
                 // always restored at the end of the worker; the completion handler enables the rest.
-                Bworker512SessionDataDisableForm(true);
+                Bworker512SessionDataEnableForm(true);
 
                 appClass.isSendingFeedback = false;
 
@@ -872,7 +872,7 @@ namespace GarraNia
         private void BworkerThread512SessionData_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
             appClass.isSendingFeedback = false;
-            DisableForm(true);
+            EnableForm(true);
             GetApplications();
         }
 

@@ -614,7 +614,7 @@ namespace GarraNia
         private void button3_Click_1(object sender, RoutedEventArgs e)
         {
             textBox1.Clear();
-            string strAppName = GetApplicationAss();
+            GetApplicationS19File();
         }
 
         public bool OpenHexFile(string HexFileName)
@@ -648,7 +648,7 @@ namespace GarraNia
             }
             return true;
         }
-        private byte[] Cleanup(byte[] Temp)
+        private byte[] RemoveCarriageReturn(byte[] Temp)
         {
             byte[] Buffer = new byte[Temp.Length];
             int j = 0;

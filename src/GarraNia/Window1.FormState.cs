@@ -31,7 +31,7 @@ namespace GarraNia
         /// own queued item, and they run in the order queued. Passing true enables the registration
         /// fields, false disables them.
         /// </summary>
-        private void Bworker512SessionDataDisableForm(bool isEnable)
+        private void Bworker512SessionDataEnableForm(bool isEnable)
         {
             this.Dispatcher.BeginInvoke(DispatcherPriority.Send, new SendOrPostCallback(delegate { txtEmailText.IsEnabled = isEnable; }), null);
             this.Dispatcher.BeginInvoke(DispatcherPriority.Send, new SendOrPostCallback(delegate { btnProcess.IsEnabled = isEnable; }), null);
@@ -53,7 +53,7 @@ namespace GarraNia
         /// and the download and erase buttons of all five fault-code slots. true enables, false
         /// disables.
         /// </summary>
-        private void Bworker512DisableForm(bool isEnable)
+        private void Bworker512EnableForm(bool isEnable)
         {
             // isEnable is captured by each delegate; it is a value parameter, so later calls
             // cannot change what an already-queued item applies.
@@ -77,7 +77,7 @@ namespace GarraNia
         /// the UI thread; use the Bworker512 variants from worker threads. true enables, false
         /// disables.
         /// </summary>
-        private void DisableForm(bool isEnable)
+        private void EnableForm(bool isEnable)
         {
 
             ReflashBtn.IsEnabled = isEnable;

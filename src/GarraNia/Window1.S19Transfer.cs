@@ -889,7 +889,7 @@ namespace GarraNia
             GetFirmwareBtn.IsEnabled = false;
             button1.IsEnabled = false;
             textBox1.Clear();
-            string filename = GetApplicationAss();
+            GetApplicationS19File();
 
             // The version queries run only when listing returns exactly 1 and host configure
             // returns 0. The device is reset afterwards in every case, then the FTDI EEPROM is
@@ -1040,7 +1040,7 @@ namespace GarraNia
         private void button1_Click_1(object sender, RoutedEventArgs e)
         {
             textBox1.Clear();
-            string filename = GetApplicationAss();
+            GetApplicationS19File();
             button1.IsEnabled = false;
             GetApplicationSwFromS19();
             button1.IsEnabled = true;
@@ -1050,7 +1050,7 @@ namespace GarraNia
 
         private void button4_Click_1(object sender, RoutedEventArgs e)
         {
-            // The EEPROM read runs on a worker thread, so anything it calls must not touch UI
+            // The EEPROM write runs on a worker thread, so anything it calls must not touch UI
             // controls directly.
             BackgroundWorker writeBgWorker = new BackgroundWorker();
             writeBgWorker.DoWork += new DoWorkEventHandler(writeBgWorker_DoWork);

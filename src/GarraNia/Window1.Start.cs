@@ -146,7 +146,7 @@ namespace GarraNia
         /// into appClass.S19File, stores it as a file that FirmwareName names and returns that
         /// file's name. With nothing chosen it returns string.Empty.
         /// </summary>
-        private string GetApplicationAss()
+        private string GetApplicationS19File()
         {
             string fileName = string.Empty;
             try

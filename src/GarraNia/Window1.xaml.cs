@@ -179,7 +179,7 @@ namespace GarraNia
                 textBox1.Clear();
                 cbxApplications.IsEnabled = false;
                 cbxVersion.IsEnabled = false;
-                String strapplicationAss = GetApplicationAss();
+                GetApplicationS19File();
                 appClass.isValidationBuild = false;
 
                 SelectFirmware_Btn.IsEnabled = false;
@@ -202,7 +202,7 @@ namespace GarraNia
                 textBox1.Clear();
                 cbxApplications.IsEnabled = false;
                 cbxVersion.IsEnabled = false;
-                String strapplicationAss = GetApplicationAss();
+                GetApplicationS19File();
                 appClass.isValidationBuild = false;
                 // The validation flag comes from the combo text. A missing selection makes
                 // SelectedItem null and throws here.
@@ -438,7 +438,7 @@ namespace GarraNia
         {// Re-enable all Buttons & Combo Boxes on UI
             // The form is toggled off, pumped, and toggled back on. This makes sure controls leave
             // the disabled state after the worker.
-            Bworker512DisableForm(false);
+            Bworker512EnableForm(false);
             DoEvents();
             appClass.isReflashing = false;
             this.Dispatcher.BeginInvoke(
@@ -449,7 +449,7 @@ namespace GarraNia
             }), null);
 
             
-            Bworker512DisableForm(true);
+            Bworker512EnableForm(true);
             DoEvents();
         }
 
@@ -460,7 +460,7 @@ namespace GarraNia
             try
             {
                 //Runs Under BackGroundWorker
-                Bworker512DisableForm(false);
+                Bworker512EnableForm(false);
                 appClass.text.isMenuTextUpdateReq = false;
                 appClass.text.isDTCTextUpdateReq = false;
                 appClass.text.isAppTextUpdateReq = false;
