@@ -62,21 +62,21 @@ namespace GarraNia
         {
             bool bResult = false;
             appClass = AppClass.Instance;
-            FTDI vvaFtdi = new FTDI();
-            FTDI.FT_STATUS vvaFtReturnCode = FTDI.FT_STATUS.FT_OK;
+            FTDI ftdiDevice = new FTDI();
+            FTDI.FT_STATUS ftStatus = FTDI.FT_STATUS.FT_OK;
 
             try
             {
                 // Get Number of Devices
-                UInt32 vvaNumberOfFtdiDevices = 0;
-                vvaFtReturnCode = vvaFtdi.GetNumberOfDevices(ref vvaNumberOfFtdiDevices);
+                UInt32 ftdiDeviceCount = 0;
+                ftStatus = ftdiDevice.GetNumberOfDevices(ref ftdiDeviceCount);
 
-                if (vvaFtReturnCode != FTDI.FT_STATUS.FT_OK)
+                if (ftStatus != FTDI.FT_STATUS.FT_OK)
                 {
                     return bResult;
                 }
 
-                if (vvaNumberOfFtdiDevices == 0)
+                if (ftdiDeviceCount == 0)
                 {
                     return bResult;
                 }
@@ -101,38 +101,38 @@ namespace GarraNia
         {
             bool bResult = false;
             appClass = AppClass.Instance;
-            FTDI vvaFtdi = new FTDI();
-            FTDI.FT_STATUS vvaFtReturnCode = FTDI.FT_STATUS.FT_OK;
+            FTDI ftdiDevice = new FTDI();
+            FTDI.FT_STATUS ftStatus = FTDI.FT_STATUS.FT_OK;
 
             try
             {
                 // Get Number of Devices
-                UInt32 vvaNumberOfFtdiDevices = 0;
-                vvaFtReturnCode = vvaFtdi.GetNumberOfDevices(ref vvaNumberOfFtdiDevices);
+                UInt32 ftdiDeviceCount = 0;
+                ftStatus = ftdiDevice.GetNumberOfDevices(ref ftdiDeviceCount);
 
-                if (vvaFtReturnCode != FTDI.FT_STATUS.FT_OK)
+                if (ftStatus != FTDI.FT_STATUS.FT_OK)
                 {
                     return bResult;
                 }
 
-                if (vvaNumberOfFtdiDevices == 0)
+                if (ftdiDeviceCount == 0)
                 {
                     return bResult;
                 }
-                else if (vvaNumberOfFtdiDevices != 1)
+                else if (ftdiDeviceCount != 1)
                 {
                     return bResult;
                 }
 
-                FTDI.FT_DEVICE_INFO_NODE[] vvaFtdiDeviceList = new FTDI.FT_DEVICE_INFO_NODE[vvaNumberOfFtdiDevices];
-                vvaFtReturnCode = vvaFtdi.GetDeviceList(vvaFtdiDeviceList);
+                FTDI.FT_DEVICE_INFO_NODE[] ftdiDeviceList = new FTDI.FT_DEVICE_INFO_NODE[ftdiDeviceCount];
+                ftStatus = ftdiDevice.GetDeviceList(ftdiDeviceList);
 
-                if (vvaFtReturnCode == FTDI.FT_STATUS.FT_OK)
+                if (ftStatus == FTDI.FT_STATUS.FT_OK)
                 {
                     // Description is kept here first so Application still has a value when the
                     // EEPROM read below fails or the chip isn't a 232R.
-                    appClass.SerialNumber = vvaFtdiDeviceList[0].SerialNumber.ToString();
-                    appClass.Application = vvaFtdiDeviceList[0].Description.ToString();
+                    appClass.SerialNumber = ftdiDeviceList[0].SerialNumber.ToString();
+                    appClass.Application = ftdiDeviceList[0].Description.ToString();
                 }
                 else
                 {
@@ -142,27 +142,27 @@ namespace GarraNia
 
                 // Open by Serial Number
 
-                vvaFtReturnCode = vvaFtdi.OpenBySerialNumber(vvaFtdiDeviceList[0].SerialNumber);
-                if (vvaFtReturnCode != FTDI.FT_STATUS.FT_OK)
+                ftStatus = ftdiDevice.OpenBySerialNumber(ftdiDeviceList[0].SerialNumber);
+                if (ftStatus != FTDI.FT_STATUS.FT_OK)
                 {
                     return bResult;
                 }
 
                 // Get Device Type
 
-                if (vvaFtdiDeviceList[0].Type == FTDI.FT_DEVICE.FT_DEVICE_232R)
+                if (ftdiDeviceList[0].Type == FTDI.FT_DEVICE.FT_DEVICE_232R)
                 {
 
                     // Only 232R chips get their EEPROM read; any other type skips straight to the
                     // final status check.
-                    FTDI.FT232R_EEPROM_STRUCTURE vvaEeprom = new FTDI.FT232R_EEPROM_STRUCTURE();
+                    FTDI.FT232R_EEPROM_STRUCTURE eepromData = new FTDI.FT232R_EEPROM_STRUCTURE();
 
                     try
                     {
-                        vvaFtReturnCode = vvaFtdi.ReadFT232REEPROM(vvaEeprom);
+                        ftStatus = ftdiDevice.ReadFT232REEPROM(eepromData);
 
                         // The EEPROM description replaces the one taken from the device list.
-                        appClass.Application = vvaEeprom.Description.ToString();
+                        appClass.Application = eepromData.Description.ToString();
                     }
                     catch (FTDI.FT_EXCEPTION ex)
                     {
@@ -170,25 +170,25 @@ namespace GarraNia
                     }
 
                     // A failed EEPROM read closes the device and returns false.
-                    if (vvaFtReturnCode != FTDI.FT_STATUS.FT_OK)
+                    if (ftStatus != FTDI.FT_STATUS.FT_OK)
                     {
-                        vvaFtdi.Close();
+                        ftdiDevice.Close();
                         return bResult;
                     }
 
                     // Read User Area Size
-                    if (vvaFtReturnCode == FTDI.FT_STATUS.FT_OK)
+                    if (ftStatus == FTDI.FT_STATUS.FT_OK)
                     {
                         try
                         {
-                            UInt32 vvaUserAreaSize = 0;
+                            UInt32 userAreaSize = 0;
                             // The buffer is sized from the reported user area size, so a size of
                             // zero gives an empty buffer.
-                            vvaFtdi.EEUserAreaSize(ref vvaUserAreaSize);
-                            byte[] vvaUserArea = new byte[vvaUserAreaSize];
+                            ftdiDevice.EEUserAreaSize(ref userAreaSize);
+                            byte[] userArea = new byte[userAreaSize];
                             // The user area bytes are read but not stored anywhere, so only the
                             // status code is kept.
-                            vvaFtReturnCode = vvaFtdi.EEReadUserArea(vvaUserArea, ref vvaUserAreaSize);
+                            ftStatus = ftdiDevice.EEReadUserArea(userArea, ref userAreaSize);
                         }
                         catch (Exception ex)
                         {
@@ -205,20 +205,20 @@ namespace GarraNia
             {
                 // Runs on every path, including the early returns, so the device is always closed
                 // once the try block ends.
-                vvaFtdi.Close();
+                ftdiDevice.Close();
             }
 
             // The result depends only on the last status code, so a user area read failure also
             // makes the method return false.
-            if (vvaFtReturnCode != FTDI.FT_STATUS.FT_OK)
+            if (ftStatus != FTDI.FT_STATUS.FT_OK)
             {
-                vvaFtdi.Close();
+                ftdiDevice.Close();
                 return bResult;
             }
             else
             {
                 //close just in case it is already not done so
-                vvaFtdi.Close();
+                ftdiDevice.Close();
                 bResult = true;
                 return bResult;
             }

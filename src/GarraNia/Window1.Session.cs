@@ -21,7 +21,7 @@ namespace GarraNia
     /// </summary>
     public partial class Window1 : Window, IProgressContext
     {
-        #region  Properties
+        #region  Session and Application Info
 
         //  Code to do all the coms to the device
         private unsafe bool GetSession(ref long dataSize)
@@ -35,8 +35,8 @@ namespace GarraNia
             byte i;
             int j;
             int queryLen;
-            float currentByte;
-            float x;
+            float nextStepByte;
+            float bytesPerStep;
             dataSize = 0;
             txBuf = new byte[300];
             rxBuf = new byte[300];
@@ -92,8 +92,8 @@ namespace GarraNia
                 }
                 if (appClass.isDAVINAHostConfigureOK)
                 {
-                    currentByte = 0;
-                    x = 0;
+                    nextStepByte = 0;
+                    bytesPerStep = 0;
                     //Get size of stored session///////////////////////////////////////////////////////////////////////
                     txBuf[0] = (byte)'_';
                     txBuf[1] = 0;
@@ -103,15 +103,15 @@ namespace GarraNia
                     txBuf[5] = 1;
                     fixed (byte* pTx = txBuf)
                     {
-                        int iRxLen;
+                        int ret;
                         // Request bytes '_', 0 query the stored session size. The size comes back
                         // big-endian in pTx[4..7].
-                        iRxLen = DACommsWrapper._FlashTest(pTx, 6);
+                        ret = DACommsWrapper._FlashTest(pTx, 6);
                         // The buffer is pinned so the native call can write the reply over the
                         // request in place. Here a nonzero return means a USB failure, and it
                         // returns false without resetting the device. The flags stay set for the
                         // next call.
-                        if (iRxLen != 0)
+                        if (ret != 0)
                         {
                             return false;
                         }
@@ -150,8 +150,8 @@ namespace GarraNia
                             SessionTemp = new byte[queryLen];
                             // This is float division, so a session under 100 bytes or not a
                             // multiple of 100 still gives about 100 steps at most.
-                            x = queryLen / 100f;
-                            currentByte = x;
+                            bytesPerStep = queryLen / 100f;
+                            nextStepByte = bytesPerStep;
 
                             this.Dispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.Background, new SendOrPostCallback(delegate
                             {
@@ -178,9 +178,9 @@ namespace GarraNia
                         rxBuf[5] = 1;
                         fixed (byte* pTx = rxBuf)
                         {
-                            int iRxLen;
-                            iRxLen = DACommsWrapper._FlashTest(pTx, 6);
-                            if (iRxLen != 0)
+                            int ret;
+                            ret = DACommsWrapper._FlashTest(pTx, 6);
+                            if (ret != 0)
                             {
                                 UpdateInfoWindowText("USB error" + "\r\n");
                                 return false;
@@ -229,9 +229,6 @@ namespace GarraNia
 
                                 i = 1;
 
-
-                                byte[] blob = new byte[Session.Count()];
-                                blob = Session;
 
                                 if (Session.Count() > 2097151)//2mb
                                 {
@@ -320,13 +317,13 @@ namespace GarraNia
                                     Session[j] = pTx[k + 4];
                                     j++;
                                     // The progress bar moves one step each time j passes the next
-                                    // one-percent mark. For example, a 50000-byte session gives x
-                                    // = 500, so steps come at bytes 501, 1001 and so on, about 100
-                                    // in all.
-                                    if (j > currentByte)
+                                    // one-percent mark. For example, a 50000-byte session gives
+                                    // bytesPerStep = 500, so steps come at bytes 501, 1001 and so
+                                    // on, about 100 in all.
+                                    if (j > nextStepByte)
                                     {
-                                        currentByte = currentByte + x;
-                                        System.Single x_1 = (System.Single)(100 * ((System.Single)j / Session.Length));
+                                        nextStepByte = nextStepByte + bytesPerStep;
+                                        System.Single x_1 = 100 * ((System.Single)j / Session.Length);
                                         int Session_Percetage = System.Convert.ToInt32(x_1);
                                         this.Dispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.Send, new SendOrPostCallback(delegate
                                         {
@@ -420,9 +417,9 @@ namespace GarraNia
                     txBuf[5] = 1;
                     fixed (byte* pTx = txBuf)
                     {
-                        int iRxLen;
-                        iRxLen = DACommsWrapper._FlashTest(pTx, 6);
-                        if (iRxLen != 0)
+                        int ret;
+                        ret = DACommsWrapper._FlashTest(pTx, 6);
+                        if (ret != 0)
                         {
                             // This early return leaves the link flags set and skips the reset.
                             return sessionSize;
@@ -765,9 +762,9 @@ namespace GarraNia
                     txBuf[5] = 0;
                     fixed (byte* pTx = txBuf)
                     {
-                        int iRxLen;
-                        iRxLen = DACommsWrapper._FlashTest(pTx, 6);
-                        if (iRxLen != 0)
+                        int ret;
+                        ret = DACommsWrapper._FlashTest(pTx, 6);
+                        if (ret != 0)
                         {
                             UpdateInfoWindowText("USB error" + "\r\n");
                         }
@@ -800,7 +797,7 @@ namespace GarraNia
 
         #endregion
 
-        #region  Progress Bar Properties and Events
+        #region  Tab Buttons
 
 
         #region  Event Handlers
