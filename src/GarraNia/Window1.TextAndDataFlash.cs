@@ -53,10 +53,10 @@ namespace GarraNia
                         // unchanged. For example, a 260-character lookup becomes 100 decoded
                         // characters plus 60 raw ones. A lookup shorter than 200 characters makes
                         // Substring throw, so this table's Flash call is skipped.
-                        string tempLength = s19Lookup.Substring(0, 200);
-                        string tempByte = s19Lookup.Substring(200, s19Lookup.Length - 200);
-                        tempLength = HexToString(tempLength);
-                        s19Lookup = tempLength + tempByte;
+                        string header = s19Lookup.Substring(0, 200);
+                        string rest = s19Lookup.Substring(200, s19Lookup.Length - 200);
+                        header = HexToString(header);
+                        s19Lookup = header + rest;
                     }
                 }
                 appClass.S19File = s19String;
@@ -105,10 +105,10 @@ namespace GarraNia
                         System.Data.DataRowView dataRowView = (System.Data.DataRowView)row;
 
                         s19Lookup = dataRowView["S19Lookup"].ToString();
-                        string tempLength = s19Lookup.Substring(0, 200);
-                        string tempByte = s19Lookup.Substring(200, s19Lookup.Length - 200);
-                        tempLength = HexToString(tempLength);
-                        s19Lookup = tempLength + tempByte;
+                        string header = s19Lookup.Substring(0, 200);
+                        string rest = s19Lookup.Substring(200, s19Lookup.Length - 200);
+                        header = HexToString(header);
+                        s19Lookup = header + rest;
                     }
                 }
                 appClass.currentApplication = appClass.currentApplication + " data";
@@ -145,10 +145,10 @@ namespace GarraNia
                         System.Data.DataRowView dataRowView = (System.Data.DataRowView)row;
 
                         s19Lookup = dataRowView["S19Lookup"].ToString();
-                        string tempLength = s19Lookup.Substring(0, 200);
-                        string tempByte = s19Lookup.Substring(200, s19Lookup.Length - 200);
-                        tempLength = HexToString(tempLength);
-                        s19Lookup = tempLength + tempByte;
+                        string header = s19Lookup.Substring(0, 200);
+                        string rest = s19Lookup.Substring(200, s19Lookup.Length - 200);
+                        header = HexToString(header);
+                        s19Lookup = header + rest;
                     }
                 }
                 appClass.currentApplication = appClass.currentApplication + " data";
@@ -190,10 +190,10 @@ namespace GarraNia
                             System.Data.DataRowView dataRowView = (System.Data.DataRowView)row;
 
                             s19Lookup = dataRowView["S19Lookup"].ToString();
-                            string tempLength = s19Lookup.Substring(0, 200);
-                            string tempByte = s19Lookup.Substring(200, s19Lookup.Length - 200);
-                            tempLength = HexToString(tempLength);
-                            s19Lookup = tempLength + tempByte;
+                            string header = s19Lookup.Substring(0, 200);
+                            string rest = s19Lookup.Substring(200, s19Lookup.Length - 200);
+                            header = HexToString(header);
+                            s19Lookup = header + rest;
                         }
                     }
                     appClass.currentApplication = appClass.currentApplication + " data";
@@ -231,10 +231,10 @@ namespace GarraNia
                             System.Data.DataRowView dataRowView = (System.Data.DataRowView)row;
 
                             s19Lookup = dataRowView["S19Lookup"].ToString();
-                            string tempLength = s19Lookup.Substring(0, 200);
-                            string tempByte = s19Lookup.Substring(200, s19Lookup.Length - 200);
-                            tempLength = HexToString(tempLength);
-                            s19Lookup = tempLength + tempByte;
+                            string header = s19Lookup.Substring(0, 200);
+                            string rest = s19Lookup.Substring(200, s19Lookup.Length - 200);
+                            header = HexToString(header);
+                            s19Lookup = header + rest;
                         }
                     }
                     appClass.currentApplication = appClass.currentApplication + " data";
@@ -272,10 +272,10 @@ namespace GarraNia
                             System.Data.DataRowView dataRowView = (System.Data.DataRowView)row;
 
                             s19Lookup = dataRowView["S19Lookup"].ToString();
-                            string tempLength = s19Lookup.Substring(0, 200);
-                            string tempByte = s19Lookup.Substring(200, s19Lookup.Length - 200);
-                            tempLength = HexToString(tempLength);
-                            s19Lookup = tempLength + tempByte;
+                            string header = s19Lookup.Substring(0, 200);
+                            string rest = s19Lookup.Substring(200, s19Lookup.Length - 200);
+                            header = HexToString(header);
+                            s19Lookup = header + rest;
                         }
                     }
                     appClass.currentApplication = appClass.currentApplication + " data";
@@ -313,10 +313,10 @@ namespace GarraNia
                             System.Data.DataRowView dataRowView = (System.Data.DataRowView)row;
 
                             s19Lookup = dataRowView["S19Lookup"].ToString();
-                            string tempLength = s19Lookup.Substring(0, 200);
-                            string tempByte = s19Lookup.Substring(200, s19Lookup.Length - 200);
-                            tempLength = HexToString(tempLength);
-                            s19Lookup = tempLength + tempByte;
+                            string header = s19Lookup.Substring(0, 200);
+                            string rest = s19Lookup.Substring(200, s19Lookup.Length - 200);
+                            header = HexToString(header);
+                            s19Lookup = header + rest;
                         }
                     }
                     appClass.currentApplication = appClass.currentApplication + " data";
@@ -354,10 +354,10 @@ namespace GarraNia
                             System.Data.DataRowView dataRowView = (System.Data.DataRowView)row;
 
                             s19Lookup = dataRowView["S19Lookup"].ToString();
-                            string tempLength = s19Lookup.Substring(0, 200);
-                            string tempByte = s19Lookup.Substring(200, s19Lookup.Length - 200);
-                            tempLength = HexToString(tempLength);
-                            s19Lookup = tempLength + tempByte;
+                            string header = s19Lookup.Substring(0, 200);
+                            string rest = s19Lookup.Substring(200, s19Lookup.Length - 200);
+                            header = HexToString(header);
+                            s19Lookup = header + rest;
                         }
                     }
                     appClass.currentApplication = appClass.currentApplication + " data";
@@ -395,10 +395,10 @@ namespace GarraNia
                             System.Data.DataRowView dataRowView = (System.Data.DataRowView)row;
 
                             s19Lookup = dataRowView["S19Lookup"].ToString();
-                            string tempLength = s19Lookup.Substring(0, 200);
-                            string tempByte = s19Lookup.Substring(200, s19Lookup.Length - 200);
-                            tempLength = HexToString(tempLength);
-                            s19Lookup = tempLength + tempByte;
+                            string header = s19Lookup.Substring(0, 200);
+                            string rest = s19Lookup.Substring(200, s19Lookup.Length - 200);
+                            header = HexToString(header);
+                            s19Lookup = header + rest;
                         }
                     }
                     appClass.currentApplication = appClass.currentApplication + " data";
@@ -442,10 +442,10 @@ namespace GarraNia
                             System.Data.DataRowView dataRowView = (System.Data.DataRowView)row;
 
                             s19Lookup = dataRowView["S19Lookup"].ToString();
-                            string tempLength = s19Lookup.Substring(0, 200);
-                            string tempByte = s19Lookup.Substring(200, s19Lookup.Length - 200);
-                            tempLength = HexToString(tempLength);
-                            s19Lookup = tempLength + tempByte;
+                            string header = s19Lookup.Substring(0, 200);
+                            string rest = s19Lookup.Substring(200, s19Lookup.Length - 200);
+                            header = HexToString(header);
+                            s19Lookup = header + rest;
                         }
                     }
                     appClass.currentApplication = appClass.currentApplication + " data";
@@ -488,10 +488,10 @@ namespace GarraNia
                             System.Data.DataRowView dataRowView = (System.Data.DataRowView)row;
 
                             s19Lookup = dataRowView["S19Lookup"].ToString();
-                            string tempLength = s19Lookup.Substring(0, 200);
-                            string tempByte = s19Lookup.Substring(200, s19Lookup.Length - 200);
-                            tempLength = HexToString(tempLength);
-                            s19Lookup = tempLength + tempByte;
+                            string header = s19Lookup.Substring(0, 200);
+                            string rest = s19Lookup.Substring(200, s19Lookup.Length - 200);
+                            header = HexToString(header);
+                            s19Lookup = header + rest;
                         }
                     }
                     appClass.currentApplication = appClass.currentApplication + " data";
@@ -536,10 +536,10 @@ namespace GarraNia
                             System.Data.DataRowView dataRowView = (System.Data.DataRowView)row;
 
                             s19Lookup = dataRowView["S19Lookup"].ToString();
-                            string tempLength = s19Lookup.Substring(0, 200);
-                            string tempByte = s19Lookup.Substring(200, s19Lookup.Length - 200);
-                            tempLength = HexToString(tempLength);
-                            s19Lookup = tempLength + tempByte;
+                            string header = s19Lookup.Substring(0, 200);
+                            string rest = s19Lookup.Substring(200, s19Lookup.Length - 200);
+                            header = HexToString(header);
+                            s19Lookup = header + rest;
                         }
                     }
 
@@ -644,10 +644,10 @@ namespace GarraNia
                             s19String = dataRowView["S19Text"].ToString();
 
                             s19Lookup = dataRowView["S19Lookup"].ToString();
-                            string tempLength = s19Lookup.Substring(0, 200);
-                            string tempByte = s19Lookup.Substring(200, s19Lookup.Length - 200);
-                            tempLength = HexToString(tempLength);
-                            s19Lookup = tempLength + tempByte;
+                            string header = s19Lookup.Substring(0, 200);
+                            string rest = s19Lookup.Substring(200, s19Lookup.Length - 200);
+                            header = HexToString(header);
+                            s19Lookup = header + rest;
                         }
                     }
                     // Text first, then lookup, matching the order used on the Chinese path.
@@ -736,10 +736,10 @@ namespace GarraNia
                                 s19String = dataRowView["S19Text"].ToString();
 
                                 s19Lookup = dataRowView["S19Lookup"].ToString();
-                                string tempLength = s19Lookup.Substring(0, 200);
-                                string tempByte = s19Lookup.Substring(200, s19Lookup.Length - 200);
-                                tempLength = HexToString(tempLength);
-                                s19Lookup = tempLength + tempByte;
+                                string header = s19Lookup.Substring(0, 200);
+                                string rest = s19Lookup.Substring(200, s19Lookup.Length - 200);
+                                header = HexToString(header);
+                                s19Lookup = header + rest;
                             }
                         }
                         appClass.S19File = s19String;
@@ -776,7 +776,7 @@ namespace GarraNia
                     // The language stored in the registry is tried first for live data. It
                     // replaces the language argument only if the service returns at least one row
                     // for it. Otherwise the caller's language is used.
-                    string strLanguageReg = Get512LanguageFromReg().ToString().ToLower();
+                    string strLanguageReg = Get512LanguageFromReg().ToLower();
 
                     // English is never probed here because the caller's language already covers
                     // that case.
@@ -817,10 +817,10 @@ namespace GarraNia
                             System.Data.DataRowView dataRowView = (System.Data.DataRowView)row;
 
                             s19Lookup = dataRowView["S19Lookup"].ToString();
-                            string tempLength = s19Lookup.Substring(0, 200);
-                            string tempByte = s19Lookup.Substring(200, s19Lookup.Length - 200);
-                            tempLength = HexToString(tempLength);
-                            s19Lookup = tempLength + tempByte;
+                            string header = s19Lookup.Substring(0, 200);
+                            string rest = s19Lookup.Substring(200, s19Lookup.Length - 200);
+                            header = HexToString(header);
+                            s19Lookup = header + rest;
                         }
                     }
 
@@ -1031,9 +1031,9 @@ namespace GarraNia
                     {
                         // Device return codes use 0 for success, and this variable holds each
                         // stage's result in turn.
-                        int iBURETVALUE = 0;
+                        int iRes = 0;
 
-                        if (iBURETVALUE == 0 && appClass.isDAVINAHostConfigureOK == true)
+                        if (iRes == 0 && appClass.isDAVINAHostConfigureOK == true)
                         {
 
                             if (isHomeTab == false)
@@ -1069,16 +1069,16 @@ namespace GarraNia
 
                                 // This verifies what was sent. _S19ReFlash then runs only for a
                                 // menu application, and its code replaces the review result.
-                                iBURETVALUE = DACommsWrapper._S19FlashReview();
+                                iRes = DACommsWrapper._S19FlashReview();
 
-                                if (iBURETVALUE == 0)
+                                if (iRes == 0)
                                 {
                                     if (appClass.isMenuApplication)
                                     {
-                                        iBURETVALUE = DACommsWrapper._S19ReFlash();
+                                        iRes = DACommsWrapper._S19ReFlash();
                                     }
 
-                                    if (iBURETVALUE == 0)
+                                    if (iRes == 0)
                                     {
                                         if (isHomeTab == false)
                                             UpdateInfoWindowText("  " + res_man.GetString("TXT_OK", cul) + "\r\n");
@@ -1269,9 +1269,9 @@ namespace GarraNia
 
                     if (appClass.isDAVINAHostConfigureOK == true)
                     {
-                        int iBURETVALUE = 0;
+                        int iRes = 0;
 
-                        if (iBURETVALUE == 0 && appClass.isDAVINAHostConfigureOK == true)
+                        if (iRes == 0 && appClass.isDAVINAHostConfigureOK == true)
                         {
 
                             if (isHomeTab == false)
@@ -1305,16 +1305,16 @@ namespace GarraNia
 
                                 // This verifies the transfer. A menu application is also
                                 // re-flashed, and that result decides success.
-                                iBURETVALUE = DACommsWrapper._S19FlashReview();
+                                iRes = DACommsWrapper._S19FlashReview();
 
-                                if (iBURETVALUE == 0)
+                                if (iRes == 0)
                                 {
                                     if (appClass.isMenuApplication)
                                     {
-                                        iBURETVALUE = DACommsWrapper._S19ReFlash();
+                                        iRes = DACommsWrapper._S19ReFlash();
                                     }
 
-                                    if (iBURETVALUE == 0)
+                                    if (iRes == 0)
                                     {
                                         if (isHomeTab == false)
                                             UpdateInfoWindowText("  " + res_man.GetString("TXT_OK", cul) + "\r\n");

@@ -28,13 +28,13 @@ namespace GarraNia
                 var doc = XDocument.Load(FileName);
                 // The parsed list is discarded. A missing attribute throws a
                 // NullReferenceException, which is reported in the text box.
-                var listTutorial = doc.Descendants("APPLICATION").Select(tutorial => new DACANFirmware()
+                var firmwareList = doc.Descendants("APPLICATION").Select(application => new DACANFirmware()
                 {
-                    Name = tutorial.Attribute("name").Value,
-                    Description = tutorial.Attribute("description").Value,
-                    File = tutorial.Attribute("file").Value,
-                    ReleaseDate = tutorial.Attribute("releasedate").Value,
-                    Comments = tutorial.Attribute("comments").Value
+                    Name = application.Attribute("name").Value,
+                    Description = application.Attribute("description").Value,
+                    File = application.Attribute("file").Value,
+                    ReleaseDate = application.Attribute("releasedate").Value,
+                    Comments = application.Attribute("comments").Value
                 }).ToList();
 
             }
@@ -77,13 +77,13 @@ namespace GarraNia
                         btnAdvancedBasic.IsEnabled = false;
 
                         //Add Available Apps to textbox.
-                        List<AppClass.STApps> Available = AddAvailableApps();
+                        AddAvailableApps();
 
                         //Add Assigned Apps to textbox
-                        List<AppClass.STApps> Apps = Select512Applications();
+                        Select512Applications();
 
                         //Selecting Applications..
-                        AppClass.STApps Spi = new AppClass.STApps();
+                        AppClass.STApps j2534App = new AppClass.STApps();
                         for (int i = 0; i < lbxAvailable.Items.Count; i++)
                         {
                             AppClass.STApps stA = (AppClass.STApps)(lbxAvailable.Items[i]); //Available List
@@ -110,7 +110,7 @@ namespace GarraNia
                                     //If App is 2534, select it last.
                                     if (stA.Name.ToLower().Contains("2534"))
                                     {
-                                        Spi = stA;
+                                        j2534App = stA;
                                     }
                                     else
                                     {
@@ -127,7 +127,7 @@ namespace GarraNia
                                 //If App is 2534, select it last.
                                 if (stA.Name.ToLower().Contains("2534"))
                                 {
-                                    Spi = stA;
+                                    j2534App = stA;
                                 }
                                 else
                                 {
@@ -136,9 +136,9 @@ namespace GarraNia
                             }
                         }
                         //Add 2534 app last..
-                        if (Spi.avid != null)
+                        if (j2534App.avid != null)
                         {
-                            lbxAvailable.SelectedItems.Add(Spi);
+                            lbxAvailable.SelectedItems.Add(j2534App);
                         }
 
                         //Remove Trial Applications
@@ -292,8 +292,7 @@ namespace GarraNia
                     int DavinaFirmware = DACommsWrapper._GetDavinaFirmwareNo();
                     GetDACANApplicationSW();
                     GetApplicationSwFromS19();
-                    String MyTextInfo = "\n" + res_man.GetString("TXT_ERASING_DEVICE_PLEASE_WAIT", cul);
-                    this.UpdateInfoWindowText(MyTextInfo);
+                    this.UpdateInfoWindowText("\n" + res_man.GetString("TXT_ERASING_DEVICE_PLEASE_WAIT", cul));
                     this.Dispatcher.BeginInvoke(
                                   DispatcherPriority.Background,
                                   new SendOrPostCallback(delegate { progressBar1.IsIndeterminate = true; }), null);
@@ -480,19 +479,17 @@ namespace GarraNia
                 {
                     // Deletions run before any flashing. A disconnect stops the deletion loop, but
                     // the run continues into the flashing stage.
-                    foreach (KeyValuePair<String, AppClass.App> items in appClass.apps512ForDeletion)
+                    foreach (KeyValuePair<String, AppClass.App> app in appClass.apps512ForDeletion)
                     {
-                        var app = items;
                         if (appClass.isConnected)
                         {
-                            appClass.currentApplication = app.Key.ToString();
+                            appClass.currentApplication = app.Key;
                             // Menu applications are never deleted, even when they are listed for
                             // deletion.
-                            if (!app.Key.ToString().ToLower().Contains("menu app"))
+                            if (!app.Key.ToLower().Contains("menu app"))
                             {
-                                foreach (KeyValuePair<String, AppClass.App.AppVers> item2 in app.Value.appver)
+                                foreach (KeyValuePair<String, AppClass.App.AppVers> appver in app.Value.appver)
                                 {
-                                    var appver = item2;
                                     appClass.S19File = String.Empty;
                                     try
                                     {
@@ -549,29 +546,27 @@ namespace GarraNia
                     }
                 }
                 // Move menu application to the start of collection if it was selected
-                Dictionary<String, AppClass.App> apps_SelectedaAppList = new Dictionary<string, AppClass.App>();
+                Dictionary<String, AppClass.App> orderedApps512 = new Dictionary<string, AppClass.App>();
                 // This rebuilds apps512 with every key containing "menu" first, in its original
                 // order, followed by the rest. The menu application is therefore flashed before
                 // the others. When no menu key exists, the original dictionary is kept unchanged.
-                foreach (KeyValuePair<String, AppClass.App> items in appClass.apps512)
+                foreach (KeyValuePair<String, AppClass.App> app in appClass.apps512)
                 {
-                    var app = items;
                     if (app.Key.ToLower().Contains("menu"))
                     {
-                        apps_SelectedaAppList.Add(app.Key, app.Value);
+                        orderedApps512.Add(app.Key, app.Value);
                     }
                 }
-                if (apps_SelectedaAppList.Count > 0)
+                if (orderedApps512.Count > 0)
                 {
-                    foreach (KeyValuePair<String, AppClass.App> items in appClass.apps512)
+                    foreach (KeyValuePair<String, AppClass.App> app in appClass.apps512)
                     {
-                        var app = items;
                         if (!app.Key.ToLower().Contains("menu"))
                         {
-                            apps_SelectedaAppList.Add(app.Key, app.Value);
+                            orderedApps512.Add(app.Key, app.Value);
                         }
                     }
-                    appClass.apps512 = apps_SelectedaAppList;
+                    appClass.apps512 = orderedApps512;
                 }
 
                 Boolean isPDX1Applicable = false;
@@ -584,19 +579,18 @@ namespace GarraNia
                     isPDX1Applicable = true;
                 }
                 // Reflash code
-                int iRes2 = 0;
+                int appsProcessed = 0;
                 if (appClass.apps512 != null)
                 {
-                    foreach (KeyValuePair<String, AppClass.App> items in appClass.apps512)
+                    foreach (KeyValuePair<String, AppClass.App> app in appClass.apps512)
                     {
-                        var app = items;
                         if (appClass.isConnected)
                         {
                             if (app.Value.isSelectedForUpdate)
                             {
-                                // iRes2 counts selected apps processed so far. Only the first one
+                                // appsProcessed counts selected apps processed so far. Only the first one
                                 // gets isEraseSPI, so SPI is erased once per run.
-                                if (iRes2 == 0)
+                                if (appsProcessed == 0)
                                 {
                                     appClass.isEraseSPI = true;
                                 }
@@ -604,8 +598,8 @@ namespace GarraNia
                                 {
                                     appClass.isEraseSPI = false; // only erase SPI once
                                 }
-                                appClass.currentApplication = app.Key.ToString();
-                                if (app.Key.ToString().ToLower().Contains("menu app"))
+                                appClass.currentApplication = app.Key;
+                                if (app.Key.ToLower().Contains("menu app"))
                                 {
                                     appClass.isMenuApplication = true;
                                     appClass.text.isMenuTextUpdateReq = true;
@@ -620,22 +614,21 @@ namespace GarraNia
                                     appClass.text.isAppTextUpdateReq = true;
                                     appClass.text.isMenuTextUpdateReq = true;
                                 }
-                                if (app.Key.ToString().ToLower().Contains("dtc"))
+                                if (app.Key.ToLower().Contains("dtc"))
                                 {
                                     appClass.text.isDTCTextUpdateReq = true;
                                     appClass.text.isLiveDataTextUpdateReq = true;
                                 }
-                                if (app.Key.ToString().ToLower().Contains("eobd"))
+                                if (app.Key.ToLower().Contains("eobd"))
                                 {
                                     appClass.text.isDTCTextUpdateReq = true;
                                 }
-                                if (app.Key.ToString().ToLower().Contains("live"))
+                                if (app.Key.ToLower().Contains("live"))
                                 {
                                     appClass.text.isLiveDataTextUpdateReq = true;
                                 }
-                                foreach (KeyValuePair<String, AppClass.App.AppVers> item2 in app.Value.appver)
+                                foreach (KeyValuePair<String, AppClass.App.AppVers> appver in app.Value.appver)
                                 {
-                                    var appver = item2;
                                     appClass.S19File = String.Empty;
                                     // The download is tried up to 10 times. An empty result waits
                                     // one second before the next try. An exception retries
@@ -674,21 +667,21 @@ namespace GarraNia
                                                 set_apps_inactive();
                                                 appClass.isInactive = true;
                                             }
-                                            if (app.Key.ToString().ToLower() == "pdi+")
+                                            if (app.Key.ToLower() == "pdi+")
                                             {
                                                 appClass.isPDIPlus = true;
                                             }
-                                            if (app.Key.ToString().ToLower() == "air compressor replacement")
+                                            if (app.Key.ToLower() == "air compressor replacement")
                                             {
                                                 appClass.isAirCompRep = true;
                                             }
-                                            if (app.Key.ToString().ToLower().Contains("zn]"))
+                                            if (app.Key.ToLower().Contains("zn]"))
                                             {
                                                 appClass.isChinese = true;
                                             }
 
-                                            if (app.Key.ToString().ToLower() == "menu application" || app.Key.ToString().ToLower() == "menu application [dev]"
-                                                || app.Key.ToString().ToLower() == "menu application [turkish]" || app.Key.ToString().ToLower() == "menu application [bratavik sst]")
+                                            if (app.Key.ToLower() == "menu application" || app.Key.ToLower() == "menu application [dev]"
+                                                || app.Key.ToLower() == "menu application [turkish]" || app.Key.ToLower() == "menu application [bratavik sst]")
                                             {
                                                 appClass.isServiceMenuApp = true;
                                                 appClass.MenuAppVersion = System.Convert.ToInt32(appver.Value.VersionNumber);
@@ -754,12 +747,6 @@ namespace GarraNia
                                                     DataSet ds = _WebService.SetAppAndVersionByProduct(appClass.SerialNumber, appClass.DeviceID, appClass.currentApplication, System.Convert.ToInt32(appver.Value.VersionNumber));
                                                     if (ds != null) theTable = ds.Tables[0];
                                                     if (theTable != null) theView = theTable.DefaultView;
-                                                    // Each call to this method rebuilds these sets in a
-                                                    // fixed order: it calls Update512Text with the
-                                                    // registry language, "english" or "turkish", or
-                                                    // calls Update512TextChinese. The Chinese check wins
-                                                    // over Turkish, and Turkish wins over
-                                                    // multi-language.
                                                     if (theView != null)
                                                     {
                                                         foreach (DataRowView r in theView)
@@ -784,14 +771,14 @@ namespace GarraNia
                                         this.UpdateInfoWindowText(res_man.GetString("TXT_UPDATING", cul) + appClass.currentApplication + res_man.GetString("TXT_SW_PLEASE_WAIT", cul) + "  " + res_man.GetString("TXT_FAILED", cul) + "\r\n");
                                     }
                                 }
-                                if (app.Key.ToString().ToLower().Contains("menu app"))
+                                if (app.Key.ToLower().Contains("menu app"))
                                 {
                                     // After the menu application is processed, this flag is
                                     // cleared, which skips the _ResetDevice call before the
                                     // reconnect stage.
                                     appClass.isDAVINAHostConfigureOK = false;
                                 }
-                                iRes2++;
+                                appsProcessed++;
                             }
                         }
                         else
@@ -811,11 +798,11 @@ namespace GarraNia
                         {
                             this.UpdateInfoWindowText(res_man.GetString("TXT_ERASING_SESSION_DATA", cul));
                             // Erase session
-                            Boolean isV = false;
+                            Boolean isErased = false;
                             int iRetrycnt = 0;
                             try
                             {
-                                while (!isV)
+                                while (!isErased)
                                 {
                                     // EraseSession is tried at most three times. "Failed" is
                                     // printed when all three fail.
@@ -823,10 +810,10 @@ namespace GarraNia
                                     {
                                         break;
                                     }
-                                    isV = EraseSession(this, null);
+                                    isErased = EraseSession(this, null);
                                     iRetrycnt++;
                                 }
-                                this.UpdateInfoWindowText("  " + (isV ? res_man.GetString("TXT_OK", cul) : res_man.GetString("TXT_FAILED", cul)) + "\r\n");
+                                this.UpdateInfoWindowText("  " + (isErased ? res_man.GetString("TXT_OK", cul) : res_man.GetString("TXT_FAILED", cul)) + "\r\n");
                             }
                             catch (Exception ex)
                             {
@@ -836,7 +823,7 @@ namespace GarraNia
                             appClass.S19File = String.Empty;
                             try
                             {
-                                s19Type DoIP = s19Type.Lookup;
+                                s19Type flashType = s19Type.Lookup;
                                 String FileC;
                                 FileC = String.Empty;
                                 DataView theView = null;
@@ -860,10 +847,10 @@ namespace GarraNia
                                         FileC = Header + Rest;
                                     }
                                 }
-                                DoIP = s19Type.Lookup;
+                                flashType = s19Type.Lookup;
                                 appClass.currentApplication = appClass.currentApplication + " data";
                                 appClass.S19File = FileC;
-                                FlashPlatformXML(DoIP, false);
+                                FlashPlatformXML(flashType, false);
                             }
                             catch (Exception ex)
                             {
@@ -878,7 +865,7 @@ namespace GarraNia
                         appClass.S19File = String.Empty;
                         try
                         {
-                            s19Type DoIP = s19Type.Lookup;
+                            s19Type flashType = s19Type.Lookup;
                             String FileC;
                             FileC = String.Empty;
                             DataView theView = null;
@@ -899,10 +886,10 @@ namespace GarraNia
                                     FileC = Header + Rest;
                                 }
                             }
-                            DoIP = s19Type.Lookup;
+                            flashType = s19Type.Lookup;
                             appClass.currentApplication = appClass.currentApplication + " data";
                             appClass.S19File = FileC;
-                            FlashPDIPlus(DoIP, false);
+                            FlashPDIPlus(flashType, false);
                         }
                         catch (Exception ex)
                         {
@@ -915,7 +902,7 @@ namespace GarraNia
                         appClass.S19File = String.Empty;
                         try
                         {
-                            s19Type DoIP = s19Type.Lookup;
+                            s19Type flashType = s19Type.Lookup;
                             String FileC;
                             FileC = String.Empty;
                             DataView theView = null;
@@ -936,10 +923,10 @@ namespace GarraNia
                                     FileC = Header + Rest;
                                 }
                             }
-                            DoIP = s19Type.Lookup;
+                            flashType = s19Type.Lookup;
                             appClass.currentApplication = appClass.currentApplication + " data";
                             appClass.S19File = FileC;
-                            FlashAirCompressorReplacement(DoIP, false);
+                            FlashAirCompressorReplacement(flashType, false);
                         }
                         catch (Exception ex)
                         {
@@ -947,6 +934,12 @@ namespace GarraNia
                         }
                     }
 
+                    // Each call to this method rebuilds these sets in a
+                    // fixed order: it calls Update512Text with the
+                    // registry language, "english" or "turkish", or
+                    // calls Update512TextChinese. The Chinese check wins
+                    // over Turkish, and Turkish wins over
+                    // multi-language.
                     // Update App Text
                     try
                     {
@@ -985,7 +978,7 @@ namespace GarraNia
                 }
                 // Nothing was selected for flashing, but deletions were requested. Removal success
                 // is reported only when no deletion failed.
-                if (iRes2 == 0 && appClass.apps512ForDeletion != null && !isRemovalFailed)
+                if (appsProcessed == 0 && appClass.apps512ForDeletion != null && !isRemovalFailed)
                 {
                     System.Threading.Thread.Sleep(2500);
                     this.UpdateInfoWindowText(res_man.GetString("TXT_APP_REMOVAL_SUCCESS", cul) + "\n" + res_man.GetString("TXT_PLEASE_WAIT_DOTDOTDOT", cul) + "\r\n" + "\n");
