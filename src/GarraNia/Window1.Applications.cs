@@ -48,7 +48,7 @@ namespace GarraNia
 						this.appClass.isServerFirewallIssue = false;
 						this.ClearInfoWindowText();
 					}
-					bool flag = false;
+					bool is512PartNumber = false;
 					if (num > 0)
 					{
 						if (num == 45614)
@@ -78,7 +78,7 @@ namespace GarraNia
 								// for the customer lookup done when the device is inactive.
 								if (dataRowView["PartNumber"].ToString().ToLower() == "dapn0035" || dataRowView["PartNumber"].ToString().ToLower() == "dapn0139" || dataRowView["PartNumber"].ToString().ToLower() == "bratavik00004")
 								{
-									flag = true;
+									is512PartNumber = true;
 								}
 								// Only the last row's Active value and Name are kept, so with
 								// several rows the last one decides whether the device counts as
@@ -125,8 +125,8 @@ namespace GarraNia
 						{
 							if (num == this._WebService.GetActiveDevice(num))
 							{
-								string text2 = string.Empty;
-								string text3 = string.Empty;
+								string partName = string.Empty;
+								string partNumber = string.Empty;
 								dataView = null;
 								dataTable = null;
 								dataSet = this._WebService.GetAppByProduct(this.appClass.SerialNumber, this.appClass.DeviceID);
@@ -240,8 +240,8 @@ namespace GarraNia
 												app.LongDescription = longDescriptionTranslation;
 											}
 										}
-										text2 = (app.pName = dataRowView2["pName"].ToString());
-										text3 = (app.pNum = dataRowView2["pNum"].ToString());
+										partName = (app.pName = dataRowView2["pName"].ToString());
+										partNumber = (app.pNum = dataRowView2["pNum"].ToString());
 										appVers.avid = Convert.ToInt32(dataRowView2["avid"]);
 										appVers.VersionNumber = dataRowView2["VersionNumber"].ToString();
 										appVers.Comment = dataRowView2["Comment"].ToString();
@@ -272,7 +272,7 @@ namespace GarraNia
 											this.cbxApplications.Items.Add(dataRowView3["Name"].ToString());
 										}
 									}
-									if (text3.ToString() != "DAPN0035" || text3.ToString() != "DAPN0139" || text3.ToString().ToLower() == "bratavik00004")
+									if (partNumber != "DAPN0035" || partNumber != "DAPN0139" || partNumber.ToLower() == "bratavik00004")
 									{
 										text = this.DecodeApp(this.appClass.Application);
 										for (int i = 0; i < this.cbxApplications.Items.Count; i++)
@@ -306,14 +306,14 @@ namespace GarraNia
 											}
 										}
 									}
-									this.lblPartNameText.Content = text2;
-									this.lblPartNumberText.Content = text3;
+									this.lblPartNameText.Content = partName;
+									this.lblPartNumberText.Content = partNumber;
 								}
 							}
 						}
 						else
 						{
-							if (flag)
+							if (is512PartNumber)
 							{
 								if (this._WebService.GetCustomerFromMenuApp(num).ToLower() == "bratavik")
 								{
@@ -413,30 +413,30 @@ namespace GarraNia
 						}
 						this.appClass.isRTCSupported = false;
 						this.appClass.isAirCompRep = false;
-						List<AppClass.STApps> list = this.Select512Applications();
-						List<AppClass.STApps> list2 = this.AddAvailableApps();
+						this.Select512Applications();
+						this.AddAvailableApps();
 						// Each available app is checked against the assigned apps on the tool. An
 						// app that is missing from the tool, or whose tool version is older, is
 						// preselected for update.
 						for (int i = 0; i < this.lbxAvailable.Items.Count; i++)
 						{
-							AppClass.STApps stapps = (AppClass.STApps)this.lbxAvailable.Items[i];
-							bool flag2 = false;
+							AppClass.STApps availableApp = (AppClass.STApps)this.lbxAvailable.Items[i];
+							bool isAssigned = false;
 							for (int j = 0; j < this.lbxAssigned.Items.Count; j++)
 							{
-								AppClass.STApps stapps2 = (AppClass.STApps)this.lbxAssigned.Items[j];
-								if (stapps2.Name != null)
+								AppClass.STApps assignedApp = (AppClass.STApps)this.lbxAssigned.Items[j];
+								if (assignedApp.Name != null)
 								{
-									if (stapps2.Name.ToLower().Contains("menu"))
+									if (assignedApp.Name.ToLower().Contains("menu"))
 									{
 										// Versions look like "V12": the first character is removed
 										// and the rest is parsed, so "V12" gives 12. A value that
 										// doesn't parse throws and ends up in the outer catch.
-										if (Convert.ToInt32(stapps2.Version512.Remove(0, 1)) > 7 || stapps2.Name.ToLower().Contains("saic"))
+										if (Convert.ToInt32(assignedApp.Version512.Remove(0, 1)) > 7 || assignedApp.Name.ToLower().Contains("saic"))
 										{
 											this.appClass.isRTCSupported = true;
 										}
-										if (Convert.ToInt32(stapps2.Version512.Remove(0, 1)) > 14)
+										if (Convert.ToInt32(assignedApp.Version512.Remove(0, 1)) > 14)
 										{
 											this.appClass.isDTCPrintout = true;
 										}
@@ -444,7 +444,7 @@ namespace GarraNia
 										{
 											this.appClass.isDTCPrintout = false;
 										}
-										if (Convert.ToInt32(stapps2.Version512.Remove(0, 1)) > 16)
+										if (Convert.ToInt32(assignedApp.Version512.Remove(0, 1)) > 16)
 										{
 											this.appClass.isMultiLanguage = true;
 										}
@@ -455,9 +455,9 @@ namespace GarraNia
 										// For [ENG] menus the DTC printout threshold becomes above
 										// 12 instead of above 14. This check runs after the
 										// general one, so it overrides it.
-										if (stapps2.Name.ToLower().Contains("[eng]"))
+										if (assignedApp.Name.ToLower().Contains("[eng]"))
 										{
-											if (Convert.ToInt32(stapps2.Version512.Remove(0, 1)) > 12)
+											if (Convert.ToInt32(assignedApp.Version512.Remove(0, 1)) > 12)
 											{
 												this.appClass.isDTCPrintout = true;
 											}
@@ -466,7 +466,7 @@ namespace GarraNia
 												this.appClass.isDTCPrintout = false;
 											}
 										}
-										if (!stapps2.Name.ToLower().Contains("saic"))
+										if (!assignedApp.Name.ToLower().Contains("saic"))
 										{
 											this.appClass.isBRATAVIK = true;
 										}
@@ -483,24 +483,24 @@ namespace GarraNia
 										this.appClass.isBRATAVIK = true;
 									}
 								}
-								if (stapps.Name == stapps2.Name && stapps.Name != null && stapps2.Name != null)
+								if (availableApp.Name == assignedApp.Name && availableApp.Name != null && assignedApp.Name != null)
 								{
-									flag2 = true;
-									int num3 = Convert.ToInt32(stapps.Version[0].Remove(0, 1));
-									int num4 = Convert.ToInt32(stapps2.Version512.Remove(0, 1));
+									isAssigned = true;
+									int availableVersion = Convert.ToInt32(availableApp.Version[0].Remove(0, 1));
+									int assignedVersion = Convert.ToInt32(assignedApp.Version512.Remove(0, 1));
 									// Example: the newest available version is V9 and the tool has
 									// V7. Because 7 < 9, "V9" becomes the selected version.
-									if (num4 < num3)
+									if (assignedVersion < availableVersion)
 									{
-										stapps.SelectedVersion = "V" + num3.ToString();
-										this.lbxAvailable.SelectedItems.Add(stapps);
+										availableApp.SelectedVersion = "V" + availableVersion.ToString();
+										this.lbxAvailable.SelectedItems.Add(availableApp);
 									}
 								}
 							}
-							if (!flag2 && stapps.Name != null)
+							if (!isAssigned && availableApp.Name != null)
 							{
-								stapps.SelectedVersion = stapps.Version[0].ToString();
-								this.lbxAvailable.SelectedItems.Add(stapps);
+								availableApp.SelectedVersion = availableApp.Version[0].ToString();
+								this.lbxAvailable.SelectedItems.Add(availableApp);
 							}
 						}
 						if (this.appClass.isRTCSupported)
@@ -669,15 +669,15 @@ namespace GarraNia
 			{
 				System.Data.DataView dataView = new System.Data.DataView();
 				System.Data.DataTable dataTable = new System.Data.DataTable();
-				string iD = CultureInfo.CurrentCulture.Parent.ToString();
+				string language = CultureInfo.CurrentCulture.Parent.ToString();
 				if (this.isDebug)
 				{
-					iD = this.cul.ToString();
+					language = this.cul.ToString();
 				}
-				DataSet appLongDescriptionTranslation = this._WebService.GetAppLongDescriptionTranslation(appNumber, iD);
-				if (appLongDescriptionTranslation != null)
+				DataSet dataSet = this._WebService.GetAppLongDescriptionTranslation(appNumber, language);
+				if (dataSet != null)
 				{
-					dataTable = appLongDescriptionTranslation.Tables[0];
+					dataTable = dataSet.Tables[0];
 				}
 				if (dataTable != null)
 				{
@@ -705,9 +705,8 @@ namespace GarraNia
 		private unsafe bool EraseSession(object sender, RoutedEventArgs e)
 		{
 			bool result = false;
-			byte[] array = new byte[300];
+			byte[] command = new byte[300];
 			byte[] array2 = new byte[300];
-			bool result2;
 			try
 			{
 				if (!this.appClass.isListDevicesOK)
@@ -720,15 +719,15 @@ namespace GarraNia
 					{
 						// Retries the listing up to 100 times, 250 ms apart, which allows about 25
 						// seconds for the tool to appear.
-						int value = 0;
-						while (value < 100)
+						int attempt = 0;
+						while (attempt < 100)
 						{
 							if (DACommsWrapper._ListDevices() == 1u)
 							{
 								this.appClass.isListDevicesOK = true;
 								break;
 							}
-							value++;
+							attempt++;
 							Thread.Sleep(250);
 						}
 					}
@@ -737,19 +736,19 @@ namespace GarraNia
 				{
 					if (!this.appClass.isDAVINAHostConfigureOK)
 					{
-						int value = 0;
+						int attempt = 0;
 						if (!this.appClass.isDAVINAHostConfigureOK)
 						{
 							// Host configuration is tried at most 5 times, 250 ms apart. A return
 							// value of 0 means success.
-							while (value < 5)
+							while (attempt < 5)
 							{
 								if (DACommsWrapper._HostConfigure(0u) == 0)
 								{
 									this.appClass.isDAVINAHostConfigureOK = true;
 									break;
 								}
-								value++;
+								attempt++;
 								Thread.Sleep(250);
 							}
 						}
@@ -757,31 +756,30 @@ namespace GarraNia
 				}
 				if (this.appClass.isDAVINAHostConfigureOK)
 				{
-					array[0] = 95;
-					array[1] = 10;
-					array[2] = 1;
-					array[3] = 1;
-					array[4] = 1;
-					array[5] = 1;
+					command[0] = 95;
+					command[1] = 10;
+					command[2] = 1;
+					command[3] = 1;
+					command[4] = 1;
+					command[5] = 1;
 					// The buffer is pinned so the native call can write its reply into the same 6
 					// bytes that held the command.
-					fixed (byte* ptr = array)
+					fixed (byte* ptr = command)
 					{
 						this.Dispatcher.BeginInvoke(DispatcherPriority.Background, new SendOrPostCallback(delegate(object n)
 						{
 							this.progressBarHome.IsIndeterminate = true;
 						}), null);
-						int num = DACommsWrapper._FlashTest(ptr, 6);
+						int status = DACommsWrapper._FlashTest(ptr, 6);
 						this.Dispatcher.BeginInvoke(DispatcherPriority.Background, new SendOrPostCallback(delegate(object n)
 						{
 							this.progressBarHome.IsIndeterminate = false;
 						}), null);
 						// A nonzero return from the call leaves right away, so the reset and flag
 						// clearing below are skipped on this path.
-						if (num != 0)
+						if (status != 0)
 						{
-							result2 = false;
-							return result2;
+							return false;
 						}
 						if (ptr[3] == 1)
 						{
@@ -812,8 +810,7 @@ namespace GarraNia
 				string message = ex.Message;
 				result = false;
 			}
-			result2 = result;
-			return result2;
+			return result;
 		}
 	}
 }

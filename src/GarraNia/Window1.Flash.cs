@@ -984,7 +984,7 @@ namespace GarraNia
             br = null;
             try
             {
-                SendOrPostCallback mthd_fix = null;
+                SendOrPostCallback mthd_setMaxProg = null;
 
                 byte[] tempBuffer = new byte[500];
                 byte[] BufferData = new byte[300];
@@ -1005,14 +1005,14 @@ namespace GarraNia
                 {
                     progressBar1.Value = 0;
                 }), null);
-                if (mthd_fix == null)
+                if (mthd_setMaxProg == null)
                 {
-                    mthd_fix = new SendOrPostCallback(delegate(object e)
+                    mthd_setMaxProg = new SendOrPostCallback(delegate(object e)
                     {
                         progressBar1.Maximum = BufferData.Length;
                     });
                 }
-                this.Dispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.Background, new SendOrPostCallback(mthd_fix), null);
+                this.Dispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.Background, mthd_setMaxProg, null);
                 int pos = 0;
                 // The stream is read in chunks of up to 256 bytes, and each chunk is sent in
                 // pieces of at most 100 bytes. For example, a 256-byte chunk at 0x1E0000 goes out
@@ -1077,7 +1077,7 @@ namespace GarraNia
                             progressBar1.Value += BytesRead;
                         });
                     }
-                    this.Dispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.Background, new SendOrPostCallback(mthd_advProg), null);
+                    this.Dispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.Background, mthd_advProg, null);
                 }
             }
 

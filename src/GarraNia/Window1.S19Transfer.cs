@@ -38,12 +38,12 @@ namespace GarraNia
 
             try
             {
-                SendOrPostCallback OnDownloadCompleted = null;
+                SendOrPostCallback OnResetProgress = null;
                 SendOrPostCallback OnSetProgressText = null;
 
                 byte[] BufferData = new Byte[300];
 
-                int totalBytesTransmitted = 0X1E0000;
+                int flashAddress = 0X1E0000;
 
                 byte[] SendBuffer = new byte[500];
 
@@ -76,7 +76,7 @@ namespace GarraNia
 
                     // These UI updates are queued at Background priority and are not awaited. The
                     // progress bar reset may run after the first packets have already gone out.
-                    Dispatcher.BeginInvoke(DispatcherPriority.Background, OnDownloadCompleted = e =>
+                    Dispatcher.BeginInvoke(DispatcherPriority.Background, OnResetProgress = e =>
                     {
                         progressBar1.Value = 0;
                     }, null);
@@ -121,10 +121,10 @@ namespace GarraNia
                             iPacketSize = iLength;
                         }
 
-                        // blksizes is the number of bytes still queued after the current packet.
-                        // For a 256-byte read it starts at 156, drops to 56 after the first write
-                        // and to 0 after the second.
-                        int blksizes = iLength - iPacketSize;
+                        // remainingCount is the number of bytes still queued after the current
+                        // packet. For a 256-byte read it starts at 156, drops to 56 after the
+                        // first write and to 0 after the second.
+                        int remainingCount = iLength - iPacketSize;
 
 
                         while (iLength > 0)
@@ -133,9 +133,9 @@ namespace GarraNia
                             // 0x1E0000 goes out as 1E 00 00, and after one 100-byte packet as 1E
                             // 00 64. Bits above the 24th are dropped, so an image would wrap at
                             // 0xFFFFFF.
-                            SendBuffer[0] = (Byte)((totalBytesTransmitted >> 16) & 0xFF);
-                            SendBuffer[1] = (Byte)((totalBytesTransmitted >> 8) & 0xFF);
-                            SendBuffer[2] = (Byte)(totalBytesTransmitted & 0xFF);
+                            SendBuffer[0] = (Byte)((flashAddress >> 16) & 0xFF);
+                            SendBuffer[1] = (Byte)((flashAddress >> 8) & 0xFF);
+                            SendBuffer[2] = (Byte)(flashAddress & 0xFF);
 
 
                             unsafe
@@ -160,18 +160,17 @@ namespace GarraNia
                             // starts right after the address prefix. The source and destination
                             // overlap, and Buffer.BlockCopy handles overlapping ranges within the
                             // same array.
-                            Buffer.BlockCopy(SendBuffer, iPacketSize + 3, SendBuffer, 3, blksizes);
+                            Buffer.BlockCopy(SendBuffer, iPacketSize + 3, SendBuffer, 3, remainingCount);
 
                             iLength = iLength - iPacketSize;
-                            // totalBytesTransmitted is the flash address of the next packet, not a
-                            // byte count. It advances by exactly the payload size that was just
-                            // written.
-                            totalBytesTransmitted += iPacketSize;
+                            // flashAddress advances by exactly the payload size that was just
+                            // written, so it always holds the address of the next packet.
+                            flashAddress += iPacketSize;
 
                             if (iLength < 100)
                                 iPacketSize = iLength;
 
-                            blksizes = blksizes - iPacketSize;
+                            remainingCount = remainingCount - iPacketSize;
                         }
 
                         if (!bSuccess)
@@ -244,12 +243,12 @@ namespace GarraNia
 
             try
             {
-                SendOrPostCallback OnDownloadCompleted = null;
+                SendOrPostCallback OnResetProgress = null;
                 SendOrPostCallback OnSetProgressText = null;
 
                 byte[] BufferData = new Byte[300];
 
-                int totalBytesTransmitted = 0X1E0000;              
+                int flashAddress = 0X1E0000;              
                 byte[] SendBuffer = new byte[500];
                 int BytesRead = 0;
 
@@ -285,7 +284,7 @@ namespace GarraNia
                 // for both tabs.
                 if (isHomeTab)
                 {
-                    Dispatcher.BeginInvoke(DispatcherPriority.Background, OnDownloadCompleted = e =>
+                    Dispatcher.BeginInvoke(DispatcherPriority.Background, OnResetProgress = e =>
                     {
                         progressBarHome.Value = 0;
                     }, null);
@@ -296,7 +295,7 @@ namespace GarraNia
                 }
                 else
                 {
-                    Dispatcher.BeginInvoke(DispatcherPriority.Background, OnDownloadCompleted = e =>
+                    Dispatcher.BeginInvoke(DispatcherPriority.Background, OnResetProgress = e =>
                     {
                         progressBar1.Value = 0;
                     }, null);
@@ -333,14 +332,14 @@ namespace GarraNia
                         iPacketSize = iLength;
                     }
 
-                    int blksizes = iLength - iPacketSize;
+                    int remainingCount = iLength - iPacketSize;
 
 
                     while (iLength > 0)
                     {
-                        SendBuffer[0] = (Byte)((totalBytesTransmitted >> 16) & 0xFF);
-                        SendBuffer[1] = (Byte)((totalBytesTransmitted >> 8) & 0xFF);
-                        SendBuffer[2] = (Byte)(totalBytesTransmitted & 0xFF);
+                        SendBuffer[0] = (Byte)((flashAddress >> 16) & 0xFF);
+                        SendBuffer[1] = (Byte)((flashAddress >> 8) & 0xFF);
+                        SendBuffer[2] = (Byte)(flashAddress & 0xFF);
 
                         unsafe
                         {
@@ -354,15 +353,15 @@ namespace GarraNia
                             }
                         }
 
-                        Buffer.BlockCopy(SendBuffer, iPacketSize + 3, SendBuffer, 3, blksizes);
+                        Buffer.BlockCopy(SendBuffer, iPacketSize + 3, SendBuffer, 3, remainingCount);
 
                         iLength = iLength - iPacketSize;
-                        totalBytesTransmitted += iPacketSize;
+                        flashAddress += iPacketSize;
 
                         if (iLength < 100)
                             iPacketSize = iLength;
 
-                        blksizes = blksizes - iPacketSize;
+                        remainingCount = remainingCount - iPacketSize;
 
                     }
 
@@ -442,7 +441,7 @@ namespace GarraNia
 
                 byte[] BufferData = new Byte[300];
 
-                int totalBytesTransmitted = 0X1E0000;
+                int flashAddress = 0X1E0000;
 
                 byte[] SendBuffer = new byte[500];
                 int BytesRead = 0;
@@ -503,14 +502,14 @@ namespace GarraNia
                         iPacketSize = iLength;
                     }
 
-                    int blksizes = iLength - iPacketSize;
+                    int remainingCount = iLength - iPacketSize;
 
 
                     while (iLength > 0)
                     {
-                        SendBuffer[0] = (Byte)((totalBytesTransmitted >> 16) & 0xFF);
-                        SendBuffer[1] = (Byte)((totalBytesTransmitted >> 8) & 0xFF);
-                        SendBuffer[2] = (Byte)(totalBytesTransmitted & 0xFF);
+                        SendBuffer[0] = (Byte)((flashAddress >> 16) & 0xFF);
+                        SendBuffer[1] = (Byte)((flashAddress >> 8) & 0xFF);
+                        SendBuffer[2] = (Byte)(flashAddress & 0xFF);
 
                         unsafe
                         {
@@ -524,15 +523,15 @@ namespace GarraNia
                             }
                         }
 
-                        Buffer.BlockCopy(SendBuffer, iPacketSize + 3, SendBuffer, 3, blksizes);
+                        Buffer.BlockCopy(SendBuffer, iPacketSize + 3, SendBuffer, 3, remainingCount);
 
                         iLength = iLength - iPacketSize;
-                        totalBytesTransmitted += iPacketSize;
+                        flashAddress += iPacketSize;
 
                         if (iLength < 100)
                             iPacketSize = iLength;
 
-                        blksizes = blksizes - iPacketSize;
+                        remainingCount = remainingCount - iPacketSize;
 
                     }
 
@@ -656,12 +655,12 @@ namespace GarraNia
                 if (appClass.isDAVINAHostConfigureOK)
                 {
 
-                    SendOrPostCallback OnDownloadCompleted = null;
+                    SendOrPostCallback OnResetProgress = null;
                     SendOrPostCallback OnSetProgressText = null;
 
                     byte[] BufferData = new Byte[300];
 
-                    int totalBytesTransmitted = 0X1E0000;
+                    int flashAddress = 0X1E0000;
 
                     int BytesRead = 0;
 
@@ -681,7 +680,7 @@ namespace GarraNia
                     mem = new MemoryStream(BufferData);
 
 
-                    Dispatcher.BeginInvoke(DispatcherPriority.Background, OnDownloadCompleted = e =>
+                    Dispatcher.BeginInvoke(DispatcherPriority.Background, OnResetProgress = e =>
                     {
                         progressBarHome.Value = 0;
                     }, null);
@@ -713,14 +712,14 @@ namespace GarraNia
                             iPacketSize = iLength;
                         }
 
-                        int blksizes = iLength - iPacketSize;
+                        int remainingCount = iLength - iPacketSize;
 
 
                         while (iLength > 0)
                         {
-                            SendBuffer[0] = (Byte)((totalBytesTransmitted >> 16) & 0xFF);
-                            SendBuffer[1] = (Byte)((totalBytesTransmitted >> 8) & 0xFF);
-                            SendBuffer[2] = (Byte)(totalBytesTransmitted & 0xFF);
+                            SendBuffer[0] = (Byte)((flashAddress >> 16) & 0xFF);
+                            SendBuffer[1] = (Byte)((flashAddress >> 8) & 0xFF);
+                            SendBuffer[2] = (Byte)(flashAddress & 0xFF);
 
                             unsafe
                             {
@@ -734,15 +733,15 @@ namespace GarraNia
                                 }
                             }
 
-                            Buffer.BlockCopy(SendBuffer, iPacketSize + 3, SendBuffer, 3, blksizes);
+                            Buffer.BlockCopy(SendBuffer, iPacketSize + 3, SendBuffer, 3, remainingCount);
 
                             iLength = iLength - iPacketSize;
-                            totalBytesTransmitted += iPacketSize;
+                            flashAddress += iPacketSize;
 
                             if (iLength < 100)
                                 iPacketSize = iLength;
 
-                            blksizes = blksizes - iPacketSize;
+                            remainingCount = remainingCount - iPacketSize;
 
                         }
 
@@ -934,9 +933,9 @@ namespace GarraNia
 
                 fixed (byte* pAppSw = AppSw)
                 {
-                    fixed (byte* pAppSwLprt = AppSwLength)
+                    fixed (byte* pAppSwLength = AppSwLength)
                     {
-                        int i = DACommsWrapper._GetDavinaAppSw(pAppSw, pAppSwLprt);
+                        int i = DACommsWrapper._GetDavinaAppSw(pAppSw, pAppSwLength);
                         if (i == 0)
                         {
                             // AppSwLength[0] is treated as the string length including one
@@ -1131,7 +1130,7 @@ namespace GarraNia
                         try
                         {
                             ftStatus = logicPort.ReadFT232REEPROM(ft232REe);
-                            appClass.Application = ((FTDI.FT_EEPROM_DATA)ft232REe).Description.ToString();
+                            appClass.Application = ft232REe.Description.ToString();
                         }
                         catch (FTDI.FT_EXCEPTION exEx)
                         {
