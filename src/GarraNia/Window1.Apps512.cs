@@ -75,8 +75,7 @@ namespace GarraNia
 
                     // The title is moved only for 512/BRATAVIK devices, and only to this position.
                     // It is never moved back within this method.
-                    Thickness tkNewThick = new Thickness(20, 45, 0, 0);
-                    lblRegistrationTitle.Margin = tkNewThick;
+                    lblRegistrationTitle.Margin = new Thickness(20, 45, 0, 0);
                 }
                 else
                 {
@@ -174,28 +173,28 @@ namespace GarraNia
         // Gets list of countries and adds them to the country combobox in register device form
         private void AddCountries()
         {
-            DataView dvPartNameList = null;
+            DataView dvCountryList = null;
             DataTable dtable = null;
 
             // Get list of countries
-            DataSet dsPartNameList = _WebService.GetCountryList();
+            DataSet dsCountryList = _WebService.GetCountryList();
 
             // Create new dataview to view them.
-            if (dsPartNameList != null)
+            if (dsCountryList != null)
             {
-                dtable = dsPartNameList.Tables[0];
+                dtable = dsCountryList.Tables[0];
             }
             if (dtable != null)
             {
-                dvPartNameList = dtable.DefaultView;
+                dvCountryList = dtable.DefaultView;
             }
-            if (dvPartNameList != null)
+            if (dvCountryList != null)
             {
                 // Clear list before addition
                 cbxCountryText.Items.Clear();
 
                 // Put them into the country combo box
-                foreach (DataRowView drv in dvPartNameList)
+                foreach (DataRowView drv in dvCountryList)
                 {
                     cbxCountryText.Items.Add(drv["Country"].ToString());
                 }
@@ -205,28 +204,28 @@ namespace GarraNia
         // Gets list of PAG countries and adds them to the country combobox in register device form
         private void AddPAGCountries()
         {
-            DataView dvPartNameList = null;
+            DataView dvCountryList = null;
             DataTable dtable = null;
 
             // Get list of countries
-            DataSet dsPartNameList = _WebService.GetPAGCountryList();
+            DataSet dsCountryList = _WebService.GetPAGCountryList();
 
             // Create new data view to view them
-            if (dsPartNameList != null)
+            if (dsCountryList != null)
             {
-                dtable = dsPartNameList.Tables[0];
+                dtable = dsCountryList.Tables[0];
             }
             if (dtable != null)
             {
-                dvPartNameList = dtable.DefaultView;
+                dvCountryList = dtable.DefaultView;
             }
-            if (dvPartNameList != null)
+            if (dvCountryList != null)
             {
                 // Clear the list before addition
                 cbxCountryText.Items.Clear();
 
                 // Put them into the country combo box
-                foreach (DataRowView drv in dvPartNameList)
+                foreach (DataRowView drv in dvCountryList)
                 {
                     cbxCountryText.Items.Add(drv["Country"].ToString());
                 }
@@ -236,33 +235,33 @@ namespace GarraNia
         // Populates List of Apps for selected 512 based product
         private List<AppClass.STApps> Select512Applications()
         {
-            List<AppClass.STApps> columns = new List<AppClass.STApps>();
+            List<AppClass.STApps> apps = new List<AppClass.STApps>();
 
             try
             {
-                DataView dvPartNameList = null;
+                DataView dvAppList = null;
                 DataTable dtable = null;
                 // Both SerialNumber and DeviceID must already be set on appClass before this is
                 // called.
-                DataSet dsPartNameList = _WebService.GetAppAndVersionByProduct(appClass.SerialNumber, appClass.DeviceID);
-                if (dsPartNameList != null)
+                DataSet dsAppList = _WebService.GetAppAndVersionByProduct(appClass.SerialNumber, appClass.DeviceID);
+                if (dsAppList != null)
                 {
-                    dtable = dsPartNameList.Tables[0];
+                    dtable = dsAppList.Tables[0];
                 }
                 if (dtable != null)
                 {
-                    dvPartNameList = dtable.DefaultView;
+                    dvAppList = dtable.DefaultView;
                 }
 
 
-                if (dvPartNameList != null)
+                if (dvAppList != null)
                 {
                     string sPName = string.Empty;
                     string sPNum = string.Empty;
                     AppClass.App capp = new AppClass.App();
                     AppClass.App.AppVers capv = new AppClass.App.AppVers();
 
-                    foreach (DataRowView drv in dvPartNameList)
+                    foreach (DataRowView drv in dvAppList)
                     {
                         // A fresh AppVers is made for every row, so each version entry is its own
                         // object and is never reused across rows.
@@ -379,7 +378,7 @@ namespace GarraNia
                             foreach (KeyValuePair<string, AppClass.App.AppVers> kvpcappv in kvpcapp.Value.appver)
                             {
                                 // Loop again!
-                                sverno = Convert.ToString(kvpcappv.Key);
+                                sverno = kvpcappv.Key;
                                 avid = kvpcappv.Value.avid;
                                 nvers = nvers + 1;
                             }
@@ -409,17 +408,17 @@ namespace GarraNia
                             }
                             else
                             {
-                                columns.Add(stApp);
+                                apps.Add(stApp);
                             }
                         }
                         if (special != null)
                         {
-                            columns.Add(special);
+                            apps.Add(special);
                         }
                         // The list is bound to lbxAssigned here as well as returned.
                         // AddAvailableApps reads its items back from this control, so this must
                         // run first.
-                        lbxAssigned.ItemsSource = columns;
+                        lbxAssigned.ItemsSource = apps;
                     }
                     catch (Exception ex)
                     {
@@ -433,37 +432,37 @@ namespace GarraNia
                 string dummy = ex.Message;
                 dummy = string.Empty;
             }
-            return columns;
+            return apps;
         }
 
         // Populates List of Apps For Existing Device for comparison in future version of hub
         private List<AppClass.STApps> GetExisting512Applications()
         {
-            List<AppClass.STApps> columns = new List<AppClass.STApps>();
+            List<AppClass.STApps> apps = new List<AppClass.STApps>();
 
             try
             {
-                DataView dvPartNameList = null;
+                DataView dvAppList = null;
                 DataTable dtable = null;
-                DataSet dsPartNameList = _WebService.GetAppAndVersionByProduct(appClass.SerialNumber, appClass.DeviceID);
-                if (dsPartNameList != null)
+                DataSet dsAppList = _WebService.GetAppAndVersionByProduct(appClass.SerialNumber, appClass.DeviceID);
+                if (dsAppList != null)
                 {
-                    dtable = dsPartNameList.Tables[0];
+                    dtable = dsAppList.Tables[0];
                 }
                 if (dtable != null)
                 {
-                    dvPartNameList = dtable.DefaultView;
+                    dvAppList = dtable.DefaultView;
                 }
 
 
-                if (dvPartNameList != null)
+                if (dvAppList != null)
                 {
                     string sPName = string.Empty;
                     string sPNum = string.Empty;
                     AppClass.App capp = new AppClass.App();
                     AppClass.App.AppVers capv = new AppClass.App.AppVers();
 
-                    foreach (DataRowView drv in dvPartNameList)
+                    foreach (DataRowView drv in dvAppList)
                     {
                         // Loop Entry
                         if (capp.id == Convert.ToInt32(drv["id"]))
@@ -558,7 +557,7 @@ namespace GarraNia
                             foreach (KeyValuePair<string, AppClass.App.AppVers> kvpcappv in kvpcapp.Value.appver)
                             {
                                 // Loop again!
-                                sverno = Convert.ToString(kvpcappv.Key);
+                                sverno = kvpcappv.Key;
                                 avid = kvpcappv.Value.avid;
                                 nvers = nvers + 1;
                             }
@@ -580,7 +579,7 @@ namespace GarraNia
                             stApp.Version[0] = sverno.Remove(0, 1);
 
                             // There is no "2534" reordering here. Apps keep dictionary order.
-                            columns.Add(stApp);
+                            apps.Add(stApp);
                         }
                     }
                     catch (Exception ex)
@@ -595,13 +594,13 @@ namespace GarraNia
                 string dummy = ex.Message;
                 dummy = string.Empty;
             }
-            return columns;
+            return apps;
         }
 
         // Populates List of available Apps for 512 Menu framework
         private List<AppClass.STApps> AddAvailableApps()
         {
-            List<AppClass.STApps> columns = new List<AppClass.STApps>();
+            List<AppClass.STApps> apps = new List<AppClass.STApps>();
 
             try
             {
@@ -682,7 +681,7 @@ namespace GarraNia
                     // Display only three versions for each application
                     foreach (KeyValuePair<string, AppClass.App.AppVers> appvers in kvp.Value.appver)
                     {
-                        verno[i] = "V" + Convert.ToString(appvers.Key);
+                        verno[i] = "V" + appvers.Key;
                         avId[i] = appvers.Value.avid;
                         // The break at index 2 keeps the fill inside the arrays sized above, which
                         // hold at most 3 entries.
@@ -704,16 +703,16 @@ namespace GarraNia
                         // Check if registered and is a trial app - and then add if user is a menu V8 or Greater user
                         if (!newApp.Name.ToLower().Contains(res_man.GetString("TXT_TRIAL", cul).ToLower() + ":") || appClass.isRTCSupported)
                         {
-                            columns.Add(newApp);
+                            apps.Add(newApp);
                         }
                     }
                 }
 
                 if (special != null)
                 {
-                    columns.Add(special);
+                    apps.Add(special);
                 }
-                lbxAvailable.ItemsSource = columns;
+                lbxAvailable.ItemsSource = apps;
             }
 
             catch (Exception ex)
@@ -721,7 +720,7 @@ namespace GarraNia
                 string dummy = ex.Message;
                 dummy = string.Empty;
             }
-            return columns;
+            return apps;
         }
 
         // Used to update form window size for 512 Series
@@ -754,7 +753,7 @@ namespace GarraNia
             Thickness ReflashMargin = new Thickness(23, 164, 0, 0);
             Thickness btnAdvBasMargin = new Thickness(168, 129, 52, 0);
             Thickness btnEnaMargin = new Thickness(174, 95, 0, 0);
-            Thickness btnEEPROMargin = new Thickness(174, 65, 0, 0);
+            Thickness btnEEPROMMargin = new Thickness(174, 65, 0, 0);
 
             Thickness rectPurchMargin = new Thickness(0, 0, 0, 0);
             Thickness rectAppsMargin = new Thickness(0, 0, 0, 0);
@@ -780,7 +779,7 @@ namespace GarraNia
                 textBox1Margin.Top = textBox1Margin.Top + 1;                                        // Move Text Window Down 1
                 progressBarMargin.Top = progressBarMargin.Top + 1;                              // Move Progress Bar Down 1
                 ReflashMargin.Top = ReflashMargin.Top + 1;
-                btnEEPROMargin.Top = btnEEPROMargin.Top + 1;
+                btnEEPROMMargin.Top = btnEEPROMMargin.Top + 1;
                 btnEnaMargin.Top = btnEnaMargin.Top + 1;
                 // evenodd halves the rectangle movement, so the tab rectangles stay centred in the
                 // area growing under them.
@@ -804,7 +803,7 @@ namespace GarraNia
                 rectangleHome.Margin = rectHomeMargin;
                 rectangleNewReleases.Margin = rectNewReleasesMargin;
                 btnEna.Margin = btnEnaMargin;
-                btnEEPROM.Margin = btnEEPROMargin;
+                btnEEPROM.Margin = btnEEPROMMargin;
 
                 btnAdvancedBasic.Margin = btnAdvBasMargin;
                 border1.Margin = borderMargin;
@@ -844,7 +843,7 @@ namespace GarraNia
             if (mainAppWindow.Height >= 500)
             {
                 // Setup some stuff
-                double advancedHeight = mainAppWindow.Height - 69;
+                double basicHeight = mainAppWindow.Height - 69;
                 // These are the end positions of the advanced animation, for example 75 + 69 = 144
                 // for the text box top and 164 + 69 = 233 for the progress bar. Change both
                 // methods together.
@@ -862,7 +861,7 @@ namespace GarraNia
                 {
                     btnEnaMargin = new Thickness(174, 164, 0, 0);
                 }
-                Thickness btnEEPROOMargin = new Thickness(174, 134, 0, 0);
+                Thickness btnEEPROMMargin = new Thickness(174, 134, 0, 0);
 
                 Thickness rectPurchMargin = new Thickness(0, 35, 0, 0);
                 Thickness rectAppsMargin = new Thickness(0, 35, 0, 0);
@@ -882,7 +881,7 @@ namespace GarraNia
                 bool evenodd = false;
                 // The >= test gives one more step than 69, matching the extra step in the advanced
                 // loop, so a round trip returns the window to its starting height.
-                while (mainAppWindow.Height >= advancedHeight)
+                while (mainAppWindow.Height >= basicHeight)
                 {
                     // Update Extended Tab Area
                     gridNewReleases.Height = gridNewReleases.Height - 1;
@@ -898,7 +897,7 @@ namespace GarraNia
                     textBox1Margin.Top = textBox1Margin.Top - 1;                                        // Move Text Window Up 1
                     progressBarMargin.Top = progressBarMargin.Top - 1;                              // Move Progress Bar Up 1
                     ReflashMargin.Top = ReflashMargin.Top - 1;
-                    btnEEPROOMargin.Top = btnEEPROOMargin.Top - 1;
+                    btnEEPROMMargin.Top = btnEEPROMMargin.Top - 1;
                     btnEnaMargin.Top = btnEnaMargin.Top - 1;
                     if (evenodd)
                     {
@@ -921,7 +920,7 @@ namespace GarraNia
                     rectangleHome.Margin = rectHomeMargin;
                     rectangleNewReleases.Margin = rectNewReleasesMargin;
                     btnEna.Margin = btnEnaMargin;
-                    btnEEPROM.Margin = btnEEPROOMargin;
+                    btnEEPROM.Margin = btnEEPROMMargin;
 
                     btnAdvancedBasic.Margin = btnAdvBasMargin;
                     border1.Margin = borderMargin;

@@ -41,7 +41,7 @@ namespace GarraNia
         /// </summary>
         private void UpdateForm512DisconnectedAdvanced()
         {
-            string TrialStr;
+            string error;
 
             /*
              * This is the initialisation state that occurs when the application is loaded. So first clear the display
@@ -58,7 +58,7 @@ namespace GarraNia
             }
             catch (Exception ex)
             {
-                TrialStr = ex.Message;
+                error = ex.Message;
             }
 
             appClass.isTrialSelected = false;
@@ -86,58 +86,58 @@ namespace GarraNia
             btnAdvancedBasic.IsEnabled = true;
             btnAdvancedBasic.Visibility = System.Windows.Visibility.Hidden;
             double FormHeight = mainAppWindow.Height - 69;
-            Thickness t;
-            Thickness bottom120;
-            Thickness bottom150;
-            Thickness bottom38;
-            Thickness bottom48;
-            Thickness bottom57;
-            Thickness top20;
-            Thickness topPlus5;
+            Thickness borderMargin;
+            Thickness progressBarMargin;
+            Thickness textBox1Margin;
+            Thickness btnEnaMargin;
+            Thickness btnEEPROMMargin;
+            Thickness ReflashMargin;
+            Thickness btnAdvBasMargin;
+            Thickness rectangleMargin;
 
             #region Window Highlight
 
-            t = new Thickness(0, 69, 0, 0); bottom120 = new Thickness(180, 233, 52, 0); bottom150 = new Thickness(23, 144, 52, 38);
-            bottom38 = new Thickness(174, 164, 0, 0); bottom48 = new Thickness(174, 134, 0, 0); bottom57 = new Thickness(23, 233, 0, 0);
-            top20 = new Thickness(168, 198, 52, 0);
-            topPlus5 = new Thickness(0, -35, 0, 0); 
+            borderMargin = new Thickness(0, 69, 0, 0); progressBarMargin = new Thickness(180, 233, 52, 0); textBox1Margin = new Thickness(23, 144, 52, 38);
+            btnEnaMargin = new Thickness(174, 164, 0, 0); btnEEPROMMargin = new Thickness(174, 134, 0, 0); ReflashMargin = new Thickness(23, 233, 0, 0);
+            btnAdvBasMargin = new Thickness(168, 198, 52, 0);
+            rectangleMargin = new Thickness(0, -35, 0, 0); 
 
 
-            Boolean adjustThickness = false;
+            Boolean evenodd = false;
             while (mainAppWindow.Height >= FormHeight)
             {
                 gridNewReleases.Height -= 1;
                 gridTrialApplications.Height -= 1;
-                top20.Top -= 1;
+                btnAdvBasMargin.Top -= 1;
                 mainAppWindow.Height -= 1;
                 tabCtrl.Height -= 1;
-                t.Top -= 1;
-                bottom150.Bottom += 1; bottom150.Top -= 1;          // Information box
-                bottom38.Top -= 1;
-                bottom120.Top -= 1;
-                bottom48.Top -= 1;
-                bottom57.Top -= 1;
-                if (adjustThickness)
+                borderMargin.Top -= 1;
+                textBox1Margin.Bottom += 1; textBox1Margin.Top -= 1;          // Information box
+                btnEnaMargin.Top -= 1;
+                progressBarMargin.Top -= 1;
+                btnEEPROMMargin.Top -= 1;
+                ReflashMargin.Top -= 1;
+                if (evenodd)
                 {
-                    adjustThickness = false;
-                   topPlus5.Top += 1;
+                    evenodd = false;
+                   rectangleMargin.Top += 1;
                 }
                 else
                 {
-                    adjustThickness = true;
+                    evenodd = true;
                 }
                 //Change Margin of the Rectangles in the Tabs
-                rectanglePurchase.Margin = topPlus5;
-                rectangleTrialApplications.Margin = topPlus5;
-                rectangleHome.Margin = topPlus5;
-                rectangleNewReleases.Margin = topPlus5;
-                btnEna.Margin = bottom38;
-                btnEEPROM.Margin = bottom48;
-                btnAdvancedBasic.Margin = top20;             /* Advanced basic button */
-                border1.Margin = t;                       /* Main Grid border margin */
-                textBox1.Margin = bottom150;              /* Text box width */
-                progressBar1.Margin = bottom120;
-                ReflashBtn.Margin = bottom57;
+                rectanglePurchase.Margin = rectangleMargin;
+                rectangleTrialApplications.Margin = rectangleMargin;
+                rectangleHome.Margin = rectangleMargin;
+                rectangleNewReleases.Margin = rectangleMargin;
+                btnEna.Margin = btnEnaMargin;
+                btnEEPROM.Margin = btnEEPROMMargin;
+                btnAdvancedBasic.Margin = btnAdvBasMargin;             /* Advanced basic button */
+                border1.Margin = borderMargin;                       /* Main Grid border margin */
+                textBox1.Margin = textBox1Margin;              /* Text box width */
+                progressBar1.Margin = progressBarMargin;
+                ReflashBtn.Margin = ReflashMargin;
             }
             #endregion
 
@@ -229,7 +229,7 @@ namespace GarraNia
         private void cbxApplications_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
             string DecodedApp;
-            string TestStr;
+            string error;
 
             try
             {
@@ -280,7 +280,7 @@ namespace GarraNia
             }
             catch (Exception h)
             {
-                TestStr = h.Message;
+                error = h.Message;
             }
         }
         #endregion
@@ -371,9 +371,7 @@ namespace GarraNia
         /// <param name="e"></param>
         private void btnAdd_Click(object sender, RoutedEventArgs e)
         {
-            IList il = null;
-            il = lbxAvailable.SelectedItems;
-            AddAssignedApps(il);
+            AddAssignedApps(lbxAvailable.SelectedItems);
             CheckApplicationsAreSelected();
         }
         #endregion
@@ -385,7 +383,7 @@ namespace GarraNia
         /// </summary>
         private void CheckApplicationsAreSelected()
         {
-            string newReleaseString;
+            string error;
             try
             {
                 if (appClass.apps512 != null && appClass.apps512Existing != null && appClass.apps512ForDeletion != null)
@@ -402,7 +400,7 @@ namespace GarraNia
             }
             catch (Exception h)
             {
-                newReleaseString = h.Message;
+                error = h.Message;
             }
         }
         #endregion
@@ -414,7 +412,7 @@ namespace GarraNia
         /// <param name="e"></param>
         private void btnResetSelection_Click(object sender, RoutedEventArgs e)
         {
-            string resetRevision = string.Empty;
+            string error = string.Empty;
             try
             {
                 lbxAssigned.IsEnabled = false;
@@ -454,7 +452,7 @@ namespace GarraNia
             }
             catch (Exception ex)
             {
-                resetRevision = ex.Message;
+                error = ex.Message;
             }
         }
         #endregion
@@ -487,12 +485,12 @@ namespace GarraNia
                                 if (cnt == 1)
                                 {
                                     versStr = Encoding.ASCII.GetString(payload);
-                                    string md5DA_APP_SW = "DA_APP_SW\0";
-                                    if (versStr.StartsWith(md5DA_APP_SW))
+                                    string appSwMarker = "DA_APP_SW\0";
+                                    if (versStr.StartsWith(appSwMarker))
                                     {
                                         retVal = payload[11];
                                         string s1 = string.Empty;
-                                        s1 = versStr.Substring(md5DA_APP_SW.Length);
+                                        s1 = versStr.Substring(appSwMarker.Length);
                                         s1 = s1.Replace("\0", "");
                                         s1 = s1.Remove(0, 2);
                                         s1 = s1.Remove(s1.Length - 1, 1);
@@ -624,7 +622,7 @@ namespace GarraNia
             }
             catch (Exception ex)
             {
-                string macFlashError = ex.Message;
+                string error = ex.Message;
                 rc = -1;
             }
             return rc;
@@ -639,9 +637,7 @@ namespace GarraNia
         /// <param name="e"></param>
         private void btnRemove_Click(object sender, RoutedEventArgs e)
         {
-            IList il = null;
-            il = lbxAssigned.SelectedItems;
-            RemoveAssignedApps(il);
+            RemoveAssignedApps(lbxAssigned.SelectedItems);
             CheckApplicationsAreSelected();
         }
         #endregion
@@ -654,15 +650,12 @@ namespace GarraNia
         private void AddAssignedApps(IList ilAvailable)
         {
             List<AppClass.STApps> addedApps512 = new List<AppClass.STApps>();
-            IList il = null;
-            il = lbxAssigned.Items;
 
             try
             {
                 appClass.apps512Added = new Dictionary<string, AppClass.App>();
-                foreach (KeyValuePair<string, AppClass.App> p in appClass.apps512)
+                foreach (KeyValuePair<string, AppClass.App> x in appClass.apps512)
                 {
-                    KeyValuePair<string, AppClass.App> x = p;
                     AppClass.App app512Added = new AppClass.App();
                     app512Added.Name = x.Key;
                     app512Added.id = x.Value.id;
@@ -672,10 +665,9 @@ namespace GarraNia
 
                     int avid = 0;
                     string currentVersionNumber = string.Empty;
-                    foreach (KeyValuePair<string, AppClass.App.AppVers> y in x.Value.appver)
+                    foreach (KeyValuePair<string, AppClass.App.AppVers> ap in x.Value.appver)
                     {
-                        KeyValuePair<string, AppClass.App.AppVers> ap = y;
-                        currentVersionNumber = Convert.ToString(ap.Key);
+                        currentVersionNumber = ap.Key;
                         avid = ap.Value.avid;
                     }
 
@@ -689,19 +681,17 @@ namespace GarraNia
 
                 int ii = 0;
                 #region Get what is available on the DAST512 dongle
-                foreach (KeyValuePair<string, AppClass.App> p in appClass.apps512)
+                foreach (KeyValuePair<string, AppClass.App> x in appClass.apps512)
                 {
-                    KeyValuePair<string, AppClass.App> x = p;
                     AppClass.STApps st512Apps = new AppClass.STApps();
 
                     // For each application
                     st512Apps.Name = x.Key;
                     st512Apps.trial = x.Value.trial;
                     string currentVersionNumber = string.Empty;
-                    foreach (KeyValuePair<string, AppClass.App.AppVers> o in x.Value.appver)
+                    foreach (KeyValuePair<string, AppClass.App.AppVers> ap in x.Value.appver)
                     {
-                        KeyValuePair<string, AppClass.App.AppVers> ap = o;
-                        currentVersionNumber = Convert.ToString(ap.Key);
+                        currentVersionNumber = ap.Key;
                     }
                     st512Apps.Version512 = "V" + currentVersionNumber;
 
@@ -718,10 +708,10 @@ namespace GarraNia
                         {
                             if (appClass.apps512.ContainsKey(st512Apps.Name))
                             {
-                                int intCurrentStr512 = Convert.ToInt32(((AppClass.STApps)lbxAssigned.Items[ii]).Version512.ToString().Remove(0, 1));
+                                int intCurrentStr512 = Convert.ToInt32(((AppClass.STApps)lbxAssigned.Items[ii]).Version512.Remove(0, 1));
                                 if (!string.IsNullOrEmpty(st_APPs.SelectedVersion))
                                 {
-                                    int intStr512 = Convert.ToInt32(st_APPs.SelectedVersion.Remove(0, 1));
+                                    int selectedVersion = Convert.ToInt32(st_APPs.SelectedVersion.Remove(0, 1));
                                     int newavid = st_APPs.avid[0];
 
                                     AppClass.App newApp512Added = new AppClass.App();
@@ -736,7 +726,7 @@ namespace GarraNia
                                     int j = 0;
                                     for (; j <= st_APPs.avid.Length; ++j)
                                     {
-                                        if (Convert.ToInt32(st_APPs.Version[j].Remove(0, 1)) == intStr512)
+                                        if (Convert.ToInt32(st_APPs.Version[j].Remove(0, 1)) == selectedVersion)
                                         {
                                             avid = st_APPs.avid[j];
                                             currentVersionNumber = st_APPs.Version[j];
@@ -769,19 +759,17 @@ namespace GarraNia
                 {
                     bool addToSoftwareList = true;
                     available = (AppClass.STApps)ilAvailable[i];
-                    foreach (KeyValuePair<string, AppClass.App> prev in appClass.apps512)
+                    foreach (KeyValuePair<string, AppClass.App> previousKeyValue in appClass.apps512)
                     {
-                        KeyValuePair<string, AppClass.App> previousKeyValue = prev;
                         AppClass.STApps st512Old = new AppClass.STApps();
 
                         // For each application
                         st512Old.Name = previousKeyValue.Key;
                         st512Old.trial = previousKeyValue.Value.trial;
                         string currentVersionNumber = string.Empty;
-                        foreach (KeyValuePair<string, AppClass.App.AppVers> o in previousKeyValue.Value.appver)
+                        foreach (KeyValuePair<string, AppClass.App.AppVers> ap in previousKeyValue.Value.appver)
                         {
-                            KeyValuePair<string, AppClass.App.AppVers> ap = o;
-                            currentVersionNumber = Convert.ToString(ap.Key);
+                            currentVersionNumber = ap.Key;
                         }
                         if (available.Name == st512Old.Name)                            // If equal this application is in the dongle, do not add
                         {
@@ -806,21 +794,21 @@ namespace GarraNia
                              */
                             newApp512.Description = available.Description;
                             int availvid = 0;
-                            string availname = string.Empty;
+                            string availVersionNumber = string.Empty;
                             int j = 0;
                             for (; j <= available.avid.Length; ++j)
                             {
                                 if (Convert.ToInt32(available.Version[j].Remove(0, 1)) == availableVersion)
                                 {
                                     availvid = available.avid[j];
-                                    availname = available.Version[j];
+                                    availVersionNumber = available.Version[j];
                                     break;
                                 }
                             }
                             newApp512.isSelectedForUpdate = true;
-                            newApp512.selectedVersionNumber = availname;
+                            newApp512.selectedVersionNumber = availVersionNumber;
                             AppClass.App.AppVers appVers = new AppClass.App.AppVers();
-                            appVers.VersionNumber = availname.Remove(0, 1);
+                            appVers.VersionNumber = availVersionNumber.Remove(0, 1);
                             appVers.avid = availvid;
                             newApp512.appver.Add(appVers.VersionNumber, appVers);
                             if (!appClass.apps512Added.ContainsKey(newApp512.Name))
@@ -843,59 +831,55 @@ namespace GarraNia
                 #region SelectedItems from lbxAvailable
                 try
                 {
-                    int randomSortOrder = 2;
-                    foreach (KeyValuePair<string, AppClass.App> a in appClass.apps512)
+                    int nextSortOrder = 2;
+                    foreach (KeyValuePair<string, AppClass.App> newKeyValuePair512 in appClass.apps512)
                     {
-                        KeyValuePair<string, AppClass.App> newKeyValuePair512 = a;
-                        AppClass.STApps stAppss = new AppClass.STApps();
-                        stAppss.Name = newKeyValuePair512.Key;
-                        stAppss.trial = newKeyValuePair512.Value.trial;
+                        AppClass.STApps stApps = new AppClass.STApps();
+                        stApps.Name = newKeyValuePair512.Key;
+                        stApps.trial = newKeyValuePair512.Value.trial;
                         int size = 0;
-                        foreach (KeyValuePair<string, AppClass.App.AppVers> o in newKeyValuePair512.Value.appver)
+                        foreach (KeyValuePair<string, AppClass.App.AppVers> ap in newKeyValuePair512.Value.appver)
                         {
-                            KeyValuePair<string, AppClass.App.AppVers> ap = o;
                             ++size;
                         }
                         string[] ver = new string[size];                                     // version provided by the web server
                         int[] id = new int[size];                                            // DAST database id 
                         size = 0;
-                        foreach (KeyValuePair<string, AppClass.App.AppVers> o in newKeyValuePair512.Value.appver)
+                        foreach (KeyValuePair<string, AppClass.App.AppVers> ap in newKeyValuePair512.Value.appver)
                         {
-                            KeyValuePair<string, AppClass.App.AppVers> ap = o;
                             id[size] = ap.Value.avid;
-                            ver[size] = "V" + Convert.ToString(ap.Key);
-                            stAppss.Version512 = ver[size];
+                            ver[size] = "V" + ap.Key;
+                            stApps.Version512 = ver[size];
                         }
-                        stAppss.Version = ver;
-                        stAppss.avid = id;
+                        stApps.Version = ver;
+                        stApps.avid = id;
 
-                        if (stAppss.Name.ToLower().Contains("menu app"))
+                        if (stApps.Name.ToLower().Contains("menu app"))
                         {
-                            stAppss.sortOrder = 1;
+                            stApps.sortOrder = 1;
                         }
-                        else if (stAppss.Name.ToLower().Contains("j2534"))
+                        else if (stApps.Name.ToLower().Contains("j2534"))
                         {
-                            stAppss.sortOrder = appClass.apps512.Count();
+                            stApps.sortOrder = appClass.apps512.Count();
                         }
                         else
                         {
-                            stAppss.sortOrder = randomSortOrder;
-                            randomSortOrder++;
+                            stApps.sortOrder = nextSortOrder;
+                            nextSortOrder++;
                         }
-                        addedApps512.Add(stAppss);
+                        addedApps512.Add(stApps);
                     }
                     lbxAssigned.ItemsSource = addedApps512;
                 }
                 catch (Exception kk)
                 {
-                    string addingAppsToList = kk.Message;
+                    string error = kk.Message;
                 }
                 #endregion
 
                 #region Check for software selected and change information box accordingly
-                foreach (KeyValuePair<string, AppClass.App> a in appClass.apps512)
+                foreach (KeyValuePair<string, AppClass.App> newKeyValuePair512 in appClass.apps512)
                 {
-                    KeyValuePair<string, AppClass.App> newKeyValuePair512 = a;
                     if (newKeyValuePair512.Value.isSelectedForUpdate)
                     {
                         for (int i = 0; i < lbxAssigned.Items.Count; ++i)
@@ -928,7 +912,7 @@ namespace GarraNia
             }
             catch (Exception fd)
             {
-                string selectedAdding = fd.Message;
+                string error = fd.Message;
             }
         }
         #endregion

@@ -61,10 +61,9 @@ namespace GarraNia
                 // inner loop enumerates. Apps are removed from this copy, not from apps512, so the
                 // loops over apps512 below never change the dictionary they enumerate.
                 appClass.apps512Deleted = new Dictionary<string, AppClass.App>();
-                foreach (var item in appClass.apps512)
+                foreach (var app in appClass.apps512)
                 {
 
-                    var app = item;
                     AppClass.App a = new AppClass.App();
                     a.Name = app.Key;
                     a.id = app.Value.id;
@@ -78,10 +77,9 @@ namespace GarraNia
                     int iver = 0;
                     // Only the last entry survives. For versions 1 and 2 the copy gets key "2" and
                     // that entry's avid. If appver is empty, the defaults set above are used.
-                    foreach (var bb in app.Value.appver)
+                    foreach (var vv in app.Value.appver)
                     {
-                        var vv = bb;
-                        sver = System.Convert.ToString(vv.Key);
+                        sver = vv.Key;
                         iver = vv.Value.avid;
 
                     }
@@ -94,13 +92,12 @@ namespace GarraNia
 
                     // Keyed by the original dictionary key, while a.Name ends up as Value.Name.
                     // The removal check below matches on the key.
-                    appClass.apps512Deleted.Add(item.Key, a);
+                    appClass.apps512Deleted.Add(app.Key, a);
                 }
 
 
-                foreach (var item in appClass.apps512)
+                foreach (var app in appClass.apps512)
                 {
-                    var app = item;
                     AppClass.STApps sa = new AppClass.STApps();
                     sa.Name = app.Key;
 
@@ -111,19 +108,17 @@ namespace GarraNia
                     int x = 0;
                     foreach (var bb in app.Value.appver)
                     {
-                        var vv = bb;
                         x++;
                     }
                     string[] a = new string[x];
                     int[] b = new int[x];
                     x = 0;
 
-                    foreach (var bb in app.Value.appver)
+                    foreach (var vv in app.Value.appver)
                     {
-                        var vv = bb;
 
                         b[x] = vv.Value.avid;
-                        a[x] = "V" + System.Convert.ToString(vv.Key);
+                        a[x] = "V" + vv.Key;
                         // Left holding the last version, e.g. "V2" when the versions are 1 and 2.
                         sa.Version512 = a[x];
                         x++;
@@ -177,9 +172,8 @@ namespace GarraNia
                 {
                     // Numbering starts at 2 because sortOrder 1 is reserved for the menu app.
                     int iApp = 2;
-                    foreach (var item in appClass.apps512)
+                    foreach (var app in appClass.apps512)
                     {
-                        var app = item;
                         AppClass.STApps sa = new AppClass.STApps();
                         sa.Name = app.Key;
 
@@ -188,19 +182,17 @@ namespace GarraNia
                         int x = 0;
                         foreach (var bb in app.Value.appver)
                         {
-                            var vv = bb;
                             x++;
                         }
                         string[] a = new string[x];
                         int[] b = new int[x];
                         x = 0;
 
-                        foreach (var bb in app.Value.appver)
+                        foreach (var vv in app.Value.appver)
                         {
-                            var vv = bb;
 
                             b[x] = vv.Value.avid;
-                            a[x] = "V" + System.Convert.ToString(vv.Key);
+                            a[x] = "V" + vv.Key;
                             sa.Version512 = a[x];
                             x++;
                         }
@@ -258,9 +250,8 @@ namespace GarraNia
 
                     if (sa.Name.ToLower().Contains("menu app"))
                     {
-                        foreach (var item512add in appClass.apps512)
+                        foreach (var val512 in appClass.apps512)
                         {
-                            var val512 = item512add;
                             // Every app is flagged, including apps not shown in the list.
                             val512.Value.isSelectedForUpdate = true;
                         }
@@ -276,9 +267,8 @@ namespace GarraNia
                     }
                     else
                     {
-                        foreach (var item512add in appClass.apps512)
+                        foreach (var val512 in appClass.apps512)
                         {
-                            var val512 = item512add;
                             if (sa.Name == val512.Key)
                             {
                                 val512.Value.isSelectedForUpdate = true;
@@ -292,9 +282,8 @@ namespace GarraNia
                     // Only clears the flag for the deselected app. Deselecting the menu app does
                     // not clear the others.
                     AppClass.STApps sa = (AppClass.STApps)e.RemovedItems[0];
-                    foreach (var item512add in appClass.apps512)
+                    foreach (var val512 in appClass.apps512)
                     {
-                        var val512 = item512add;
                         if (sa.Name == val512.Key)
                         {
                             val512.Value.isSelectedForUpdate = false;
@@ -382,92 +371,65 @@ namespace GarraNia
 
             lblPAGCode.Visibility = Visibility.Visible;
 
-            Thickness t1 = new Thickness(8, 175, 0, 0);
-            lblName.Margin = t1;
+            lblName.Margin = new Thickness(8, 175, 0, 0);
 
-            Thickness t2 = new Thickness(8, 200, 0, 0);
-            lblEmail.Margin = t2;
+            lblEmail.Margin = new Thickness(8, 200, 0, 0);
 
-            Thickness t3 = new Thickness(8, 225, 0, 0);
-            lblReEnterEmail.Margin = t3;
+            lblReEnterEmail.Margin = new Thickness(8, 225, 0, 0);
 
-            Thickness t4 = new Thickness(340, 100, 0, 175);
-            lblCompanyName.Margin = t4;
+            lblCompanyName.Margin = new Thickness(340, 100, 0, 175);
 
-            Thickness t5 = new Thickness(340, 225, 0, 0);
-            lblTelephone.Margin = t5;
+            lblTelephone.Margin = new Thickness(340, 225, 0, 0);
 
-            Thickness t6 = new Thickness(8, 150, 0, 0);
-            lblPAGCode.Margin = t6;
+            lblPAGCode.Margin = new Thickness(8, 150, 0, 0);
 
-            Thickness t7 = new Thickness(327, 193, 0, 0);
-            lblEmailWarn1.Margin = t7;
+            lblEmailWarn1.Margin = new Thickness(327, 193, 0, 0);
 
-            Thickness t8 = new Thickness(327, 203, 0, 0);
-            lblEmailWarn2.Margin = t8;
+            lblEmailWarn2.Margin = new Thickness(327, 203, 0, 0);
 
-            Thickness t9 = new Thickness(327, 229, 0, 0);
-            lblEmailWarn3.Margin = t9;
+            lblEmailWarn3.Margin = new Thickness(327, 229, 0, 0);
 
-            Thickness t10 = new Thickness(327, 235, 0, 0);
-            lblEmailWarn4.Margin = t10;
+            lblEmailWarn4.Margin = new Thickness(327, 235, 0, 0);
 
-            Thickness t11 = new Thickness(117, 176, 0, 0);
-            txtNameText.Margin = t11;
+            txtNameText.Margin = new Thickness(117, 176, 0, 0);
 
-            Thickness t12 = new Thickness(117, 201, 0, 0);
-            txtEmailText.Margin = t12;
+            txtEmailText.Margin = new Thickness(117, 201, 0, 0);
 
-            Thickness t13 = new Thickness(117, 226, 0, 0);
-            txtReEnterEmailText.Margin = t13;
+            txtReEnterEmailText.Margin = new Thickness(117, 226, 0, 0);
 
-            Thickness t14 = new Thickness(450, 101, 0, 0);
-            txtCompanyNameText.Margin = t14;
+            txtCompanyNameText.Margin = new Thickness(450, 101, 0, 0);
             txtCompanyNameText.Visibility = Visibility.Visible;
             cbxDealerText.Visibility = Visibility.Visible;
 
-            Thickness t15 = new Thickness(450, 226, 0, 0);
-            txtTelephoneText.Margin = t15;
+            txtTelephoneText.Margin = new Thickness(450, 226, 0, 0);
 
-            Thickness t16 = new Thickness(340, 125, 0, 0);
-            lblLine1.Margin = t16;
+            lblLine1.Margin = new Thickness(340, 125, 0, 0);
 
-            Thickness t17 = new Thickness(340, 150, 0, 0);
-            lblLine2.Margin = t17;
+            lblLine2.Margin = new Thickness(340, 150, 0, 0);
 
-            Thickness t18 = new Thickness(8, 125, 0, 0);
-            lblTown.Margin = t18;
+            lblTown.Margin = new Thickness(8, 125, 0, 0);
 
-            Thickness t19 = new Thickness(340, 175, 0, 0);
-            lblCounty.Margin = t19;
+            lblCounty.Margin = new Thickness(340, 175, 0, 0);
 
-            Thickness t20 = new Thickness(340, 200, 0, 0);
-            lblPostcode.Margin = t20;
+            lblPostcode.Margin = new Thickness(340, 200, 0, 0);
 
-            Thickness t21 = new Thickness(8, 100, 27, 200);
-            lblCountry.Margin = t21;
+            lblCountry.Margin = new Thickness(8, 100, 27, 200);
 
-            Thickness t22 = new Thickness(450, 126, 0, 0);
-            txtLine1Text.Margin = t22;
+            txtLine1Text.Margin = new Thickness(450, 126, 0, 0);
 
-            Thickness t23 = new Thickness(450, 151, 0, 0);
-            txtLine2Text.Margin = t23;
+            txtLine2Text.Margin = new Thickness(450, 151, 0, 0);
             // The town is picked from the combo box here. The free-text box is hidden, and both
             // occupy the same spot.
             txtTownText.Visibility = Visibility.Hidden;
             cbxTownText.Visibility = Visibility.Visible;
 
-            Thickness t24 = new Thickness(450, 176, 0, 0);
-            txtCountyText.Margin = t24;
+            txtCountyText.Margin = new Thickness(450, 176, 0, 0);
 
-            Thickness t25 = new Thickness(450, 201, 0, 0);
-            txtPostcodeText.Margin = t25;
+            txtPostcodeText.Margin = new Thickness(450, 201, 0, 0);
 
-            Thickness t26 = new Thickness(117, 101, 0, 0);
-            cbxCountryText.Margin = t26;
+            cbxCountryText.Margin = new Thickness(117, 101, 0, 0);
 
-            Thickness t27 = new Thickness(568, 80, 0, 0);
-            lblRequiredFields.Margin = t27;
+            lblRequiredFields.Margin = new Thickness(568, 80, 0, 0);
         }
 
         /// <summary>
@@ -521,90 +483,63 @@ namespace GarraNia
                 lblPAGCode.Visibility = Visibility.Hidden;
                 txtPAGCodeText.Visibility = Visibility.Hidden;
 
-                Thickness t1 = new Thickness(8, 100, 0, 0);
-                lblName.Margin = t1;
+                lblName.Margin = new Thickness(8, 100, 0, 0);
 
-                Thickness t2 = new Thickness(8, 125, 0, 0);
-                lblEmail.Margin = t2;
+                lblEmail.Margin = new Thickness(8, 125, 0, 0);
 
-                Thickness t3 = new Thickness(8, 150, 0, 0);
-                lblReEnterEmail.Margin = t3;
+                lblReEnterEmail.Margin = new Thickness(8, 150, 0, 0);
 
-                Thickness t4 = new Thickness(8, 175, 0, 0);
-                lblCompanyName.Margin = t4;
+                lblCompanyName.Margin = new Thickness(8, 175, 0, 0);
 
-                Thickness t5 = new Thickness(8, 200, 0, 0);
-                lblTelephone.Margin = t5;
+                lblTelephone.Margin = new Thickness(8, 200, 0, 0);
 
-                Thickness t6 = new Thickness(327, 118, 0, 0);
-                lblEmailWarn1.Margin = t6;
+                lblEmailWarn1.Margin = new Thickness(327, 118, 0, 0);
 
-                Thickness t7 = new Thickness(327, 128, 0, 0);
-                lblEmailWarn2.Margin = t7;
+                lblEmailWarn2.Margin = new Thickness(327, 128, 0, 0);
 
-                Thickness t8 = new Thickness(327, 153, 0, 0);
-                lblEmailWarn3.Margin = t8;
+                lblEmailWarn3.Margin = new Thickness(327, 153, 0, 0);
 
-                Thickness t9 = new Thickness(327, 163, 0, 0);
-                lblEmailWarn4.Margin = t9;
+                lblEmailWarn4.Margin = new Thickness(327, 163, 0, 0);
 
-                Thickness t10 = new Thickness(117, 101, 0, 0);
-                txtNameText.Margin = t10;
+                txtNameText.Margin = new Thickness(117, 101, 0, 0);
 
-                Thickness t11 = new Thickness(117, 126, 0, 0);
-                txtEmailText.Margin = t11;
+                txtEmailText.Margin = new Thickness(117, 126, 0, 0);
 
-                Thickness t12 = new Thickness(117, 151, 0, 0);
-                txtReEnterEmailText.Margin = t12;
+                txtReEnterEmailText.Margin = new Thickness(117, 151, 0, 0);
 
-                Thickness t13 = new Thickness(117, 176, 0, 0);
-                txtCompanyNameText.Margin = t13;
+                txtCompanyNameText.Margin = new Thickness(117, 176, 0, 0);
                 txtCompanyNameText.Visibility = Visibility.Visible;
                 cbxDealerText.Visibility = Visibility.Hidden;
 
-                Thickness t14 = new Thickness(117, 201, 0, 0);
-                txtTelephoneText.Margin = t14;
+                txtTelephoneText.Margin = new Thickness(117, 201, 0, 0);
 
-                Thickness t15 = new Thickness(340, 100, 0, 0);
-                lblLine1.Margin = t15;
+                lblLine1.Margin = new Thickness(340, 100, 0, 0);
 
-                Thickness t16 = new Thickness(340, 125, 0, 0);
-                lblLine2.Margin = t16;
+                lblLine2.Margin = new Thickness(340, 125, 0, 0);
 
-                Thickness t17 = new Thickness(340, 150, 0, 0);
-                lblTown.Margin = t17;
+                lblTown.Margin = new Thickness(340, 150, 0, 0);
 
-                Thickness t18 = new Thickness(340, 175, 0, 0);
                 txtTownText.Visibility = Visibility.Visible;
                 cbxTownText.Visibility = Visibility.Hidden;
-                lblCounty.Margin = t18;
+                lblCounty.Margin = new Thickness(340, 175, 0, 0);
 
-                Thickness t19 = new Thickness(340, 200, 0, 0);
-                lblPostcode.Margin = t19;
+                lblPostcode.Margin = new Thickness(340, 200, 0, 0);
 
-                Thickness t20 = new Thickness(340, 225, 0, 0);
-                lblCountry.Margin = t20;
+                lblCountry.Margin = new Thickness(340, 225, 0, 0);
 
-                Thickness t21 = new Thickness(450, 101, 0, 0);
-                txtLine1Text.Margin = t21;
+                txtLine1Text.Margin = new Thickness(450, 101, 0, 0);
 
-                Thickness t22 = new Thickness(450, 126, 0, 0);
-                txtLine2Text.Margin = t22;
+                txtLine2Text.Margin = new Thickness(450, 126, 0, 0);
 
-                Thickness t23 = new Thickness(450, 151, 0, 0);
-                txtTownText.Margin = t23;
+                txtTownText.Margin = new Thickness(450, 151, 0, 0);
 
-                Thickness t24 = new Thickness(450, 176, 0, 0);
-                txtCountyText.Margin = t24;
+                txtCountyText.Margin = new Thickness(450, 176, 0, 0);
 
-                Thickness t25 = new Thickness(450, 201, 0, 0);
-                txtPostcodeText.Margin = t25;
+                txtPostcodeText.Margin = new Thickness(450, 201, 0, 0);
 
-                Thickness t26 = new Thickness(450, 226, 0, 0);
-                cbxCountryText.Margin = t26;
+                cbxCountryText.Margin = new Thickness(450, 226, 0, 0);
 
-                Thickness t27 = new Thickness(568, 80, 0, 0);
-                lblRequiredFields.Margin = t27;
+                lblRequiredFields.Margin = new Thickness(568, 80, 0, 0);
 
 
                 // Only a positive ptbid is looked up. Zero or a negative value leaves the fields
@@ -789,11 +724,11 @@ namespace GarraNia
                             // Display text and dictionary key share the form "Trading_Title -
                             // [Dealership_Number]", e.g. "Title - [42]". Rows that produce the
                             // same key are dropped, and the first one wins.
-                            var a = dr["Trading_Title"].ToString() + " - [" + dr["Dealership_Number"].ToString() + "]";
-                            if (!pagCodes.ContainsKey(a))
+                            var dealerKey = dr["Trading_Title"].ToString() + " - [" + dr["Dealership_Number"].ToString() + "]";
+                            if (!pagCodes.ContainsKey(dealerKey))
                             {
-                                pagCodes.Add(a, p);
-                                cbxDealerText.Items.Add(a);
+                                pagCodes.Add(dealerKey, p);
+                                cbxDealerText.Items.Add(dealerKey);
                             }
                         }
                     }
@@ -849,7 +784,7 @@ namespace GarraNia
 
         #endregion
 
-        #region FTDX functions
+        #region Byte Conversion
         /// <summary>
         /// Two upper-case hex digits per byte with no separator, e.g. { 0x0A, 0xFF } gives "0AFF".
         /// An empty array gives "".
@@ -897,9 +832,9 @@ namespace GarraNia
             }
             // ISO-8859-1 maps each byte to the character with the same code, so the output length
             // equals the input length.
-            int unicodes = 28591; // 28591 ISO-8859-1
-            System.Text.Encoding utf8 = System.Text.Encoding.GetEncoding(unicodes);
-            return (utf8.GetString(bytes));
+            int codePage = 28591; // 28591 ISO-8859-1
+            System.Text.Encoding latin1 = System.Text.Encoding.GetEncoding(codePage);
+            return (latin1.GetString(bytes));
         }
 
         /// <summary>
@@ -911,8 +846,8 @@ namespace GarraNia
             string text = string.Empty;
             try
             {
-                System.Text.Encoding utf8 = System.Text.Encoding.GetEncoding("UTF-16");
-                text = utf8.GetString(bytes);
+                System.Text.Encoding utf16 = System.Text.Encoding.GetEncoding("UTF-16");
+                text = utf16.GetString(bytes);
             }
             catch (Exception ex)
             { }
