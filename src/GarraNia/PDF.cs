@@ -39,7 +39,7 @@ namespace GarraNia
             appClass = AppClass.Instance;
 
             String regpath = "HKEY_LOCAL_MACHINE\\SOFTWARE\\ValteLio Ltd\\BRATAVIK SST App Hub\\Lang";
-            String regbit632 = "HKEY_LOCAL_MACHINE\\SOFTWARE\\Wow6432Node\\ValteLio Ltd\\BRATAVIK SST App Hub\\Lang";
+            String regpathWow64 = "HKEY_LOCAL_MACHINE\\SOFTWARE\\Wow6432Node\\ValteLio Ltd\\BRATAVIK SST App Hub\\Lang";
             String CultureString = string.Empty;
             try
             {
@@ -48,7 +48,7 @@ namespace GarraNia
                 CultureString = (Microsoft.Win32.Registry.GetValue(regpath, "cul", "not_found") ?? "not_found").ToString();
                 if (CultureString == "not_found")
                 {
-                    CultureString = (Microsoft.Win32.Registry.GetValue(regbit632, "cul", "not_found") ?? "not_found").ToString();
+                    CultureString = (Microsoft.Win32.Registry.GetValue(regpathWow64, "cul", "not_found") ?? "not_found").ToString();
                 }
                 if (CultureString == "not_found")
                 {
@@ -159,12 +159,12 @@ namespace GarraNia
         }
         //=======================================================================================================================
         // draw dotted grid lines on end of each line so that spaces line up nicely in table - also pen width for drawing table //
-        private void DrawGridLines(XGraphics gfx, double horizontalPosition, double penWidth, bool isShaded, bool isGrey, int numLines)
+        private void DrawGridLines(XGraphics gfx, double verticalPosition, double penWidth, bool isShaded, bool isGrey, int numLines)
         {
             XPen pen = new XPen(XColors.Black, penWidth);
             // The rectangle is raised by one point so that the DrawText +2 offset leaves the text
             // sitting inside the row.
-            horizontalPosition -= 1;
+            verticalPosition -= 1;
 
             // The row height is 15 points per line, matching the step currentPosition moves for
             // each description line.
@@ -176,27 +176,27 @@ namespace GarraNia
                 // The rectangles start one point left of each text column (49 against 50), because
                 // DrawText shifts text 2 points right. Their widths chain together as 49 + 75 =
                 // 124, 124 + 50 = 174, 174 + 75 = 249, 249 + 240 = 489 and 489 + 60 = 549.
-                gfx.DrawRectangle(pen, XBrushes.LightGray, 49, horizontalPosition, 75, drawDepth);
-                gfx.DrawRectangle(pen, XBrushes.LightGray, 124, horizontalPosition, 50, drawDepth);
-                gfx.DrawRectangle(pen, XBrushes.LightGray, 174, horizontalPosition, 75, drawDepth);
-                gfx.DrawRectangle(pen, XBrushes.LightGray, 249, horizontalPosition, 240, drawDepth);
-                gfx.DrawRectangle(pen, XBrushes.LightGray, 489, horizontalPosition, 60, drawDepth);
+                gfx.DrawRectangle(pen, XBrushes.LightGray, 49, verticalPosition, 75, drawDepth);
+                gfx.DrawRectangle(pen, XBrushes.LightGray, 124, verticalPosition, 50, drawDepth);
+                gfx.DrawRectangle(pen, XBrushes.LightGray, 174, verticalPosition, 75, drawDepth);
+                gfx.DrawRectangle(pen, XBrushes.LightGray, 249, verticalPosition, 240, drawDepth);
+                gfx.DrawRectangle(pen, XBrushes.LightGray, 489, verticalPosition, 60, drawDepth);
             }
             else if (isGrey)
             {
-                gfx.DrawRectangle(pen, XBrushes.Gray, 49, horizontalPosition, 75, drawDepth);
-                gfx.DrawRectangle(pen, XBrushes.Gray, 124, horizontalPosition, 50, drawDepth);
-                gfx.DrawRectangle(pen, XBrushes.Gray, 174, horizontalPosition, 75, drawDepth);
-                gfx.DrawRectangle(pen, XBrushes.Gray, 249, horizontalPosition, 240, drawDepth);
-                gfx.DrawRectangle(pen, XBrushes.Gray, 489, horizontalPosition, 60, drawDepth);
+                gfx.DrawRectangle(pen, XBrushes.Gray, 49, verticalPosition, 75, drawDepth);
+                gfx.DrawRectangle(pen, XBrushes.Gray, 124, verticalPosition, 50, drawDepth);
+                gfx.DrawRectangle(pen, XBrushes.Gray, 174, verticalPosition, 75, drawDepth);
+                gfx.DrawRectangle(pen, XBrushes.Gray, 249, verticalPosition, 240, drawDepth);
+                gfx.DrawRectangle(pen, XBrushes.Gray, 489, verticalPosition, 60, drawDepth);
             }
             else
             {
-                gfx.DrawRectangle(pen, XBrushes.Transparent, 49, horizontalPosition, 75, drawDepth);
-                gfx.DrawRectangle(pen, XBrushes.Transparent, 124, horizontalPosition, 50, drawDepth);
-                gfx.DrawRectangle(pen, XBrushes.Transparent, 174, horizontalPosition, 75, drawDepth);
-                gfx.DrawRectangle(pen, XBrushes.Transparent, 249, horizontalPosition, 240, drawDepth);
-                gfx.DrawRectangle(pen, XBrushes.Transparent, 489, horizontalPosition, 60, drawDepth);
+                gfx.DrawRectangle(pen, XBrushes.Transparent, 49, verticalPosition, 75, drawDepth);
+                gfx.DrawRectangle(pen, XBrushes.Transparent, 124, verticalPosition, 50, drawDepth);
+                gfx.DrawRectangle(pen, XBrushes.Transparent, 174, verticalPosition, 75, drawDepth);
+                gfx.DrawRectangle(pen, XBrushes.Transparent, 249, verticalPosition, 240, drawDepth);
+                gfx.DrawRectangle(pen, XBrushes.Transparent, 489, verticalPosition, 60, drawDepth);
             }
         }
 
@@ -441,10 +441,10 @@ namespace GarraNia
                     saveFileDialog.FilterIndex = 1;
                     // The current-culture time string can contain slashes, colons and spaces, none
                     // of which suit a file name, so they are removed before building VIN_time.pdf.
-                    string sb = nowDateTime.Replace("/", String.Empty);
-                    sb = sb.Replace(":", String.Empty);
-                    sb = sb.Replace(" ", String.Empty);
-                    saveFileDialog.FileName = VIN + "_" + sb + ".pdf";
+                    string fileTimeStamp = nowDateTime.Replace("/", String.Empty);
+                    fileTimeStamp = fileTimeStamp.Replace(":", String.Empty);
+                    fileTimeStamp = fileTimeStamp.Replace(" ", String.Empty);
+                    saveFileDialog.FileName = VIN + "_" + fileTimeStamp + ".pdf";
                     DialogResult result = saveFileDialog.ShowDialog();
                     if (result == System.Windows.Forms.DialogResult.OK)
                     {

@@ -53,12 +53,12 @@ namespace GarraNia
                             // parsed with the current culture, so the byte order is read according
                             // to the locale's date order.
                             if ((tempDate[0] != 255) && (tempDate[1] != 255) && (tempDate[2] != 255)
-                                && DateTime.TryParse(tempDate[0] + "/" + tempDate[1] + "/" + tempDate[2], out DateTime tempDate1)
-                                && DateTime.TryParse(tempTime[0] + ":" + tempTime[1] + ":" + tempTime[2], out DateTime tempTime1))
+                                && DateTime.TryParse(tempDate[0] + "/" + tempDate[1] + "/" + tempDate[2], out DateTime slotDate)
+                                && DateTime.TryParse(tempTime[0] + ":" + tempTime[1] + ":" + tempTime[2], out DateTime slotTime))
                             {
-                                txtSlot1Date.Text = tempDate1.ToShortDateString() + " " + tempTime1.ToShortTimeString();
-                                appClass.dtcInfo[1].date = tempDate1.ToShortDateString();
-                                appClass.dtcInfo[1].time = tempTime1.ToShortTimeString();
+                                txtSlot1Date.Text = slotDate.ToShortDateString() + " " + slotTime.ToShortTimeString();
+                                appClass.dtcInfo[1].date = slotDate.ToShortDateString();
+                                appClass.dtcInfo[1].time = slotTime.ToShortTimeString();
                             }
                             txtSlot1Registration.IsEnabled = true;
                             txtSlot1Registration.IsReadOnly = false;
@@ -81,12 +81,12 @@ namespace GarraNia
                             txtSlot2VIN.Text = (BytesToAscii(tempVIN));
                             txtSlot2VIN.Text = txtSlot2VIN.Text.Replace("?", "x");
                             if ((tempDate[0] != 255) && (tempDate[1] != 255) && (tempDate[2] != 255)
-                                && DateTime.TryParse(tempDate[0] + "/" + tempDate[1] + "/" + tempDate[2], out DateTime tempDate1)
-                                && DateTime.TryParse(tempTime[0] + ":" + tempTime[1] + ":" + tempTime[2], out DateTime tempTime1))
+                                && DateTime.TryParse(tempDate[0] + "/" + tempDate[1] + "/" + tempDate[2], out DateTime slotDate)
+                                && DateTime.TryParse(tempTime[0] + ":" + tempTime[1] + ":" + tempTime[2], out DateTime slotTime))
                             {
-                                txtSlot2Date.Text = tempDate1.ToShortDateString() + " " + tempTime1.ToShortTimeString();
-                                appClass.dtcInfo[2].date = tempDate1.ToShortDateString();
-                                appClass.dtcInfo[2].time = tempTime1.ToShortTimeString();
+                                txtSlot2Date.Text = slotDate.ToShortDateString() + " " + slotTime.ToShortTimeString();
+                                appClass.dtcInfo[2].date = slotDate.ToShortDateString();
+                                appClass.dtcInfo[2].time = slotTime.ToShortTimeString();
                             }
                             txtSlot2Registration.IsEnabled = true;
                             txtSlot2Registration.IsReadOnly = false;
@@ -107,12 +107,12 @@ namespace GarraNia
                             txtSlot3VIN.Text = (BytesToAscii(tempVIN));
                             txtSlot3VIN.Text = txtSlot3VIN.Text.Replace("?", "x");
                             if ((tempDate[0] != 255) && (tempDate[1] != 255) && (tempDate[2] != 255)
-                                && DateTime.TryParse(tempDate[0] + "/" + tempDate[1] + "/" + tempDate[2], out DateTime tempDate1)
-                                && DateTime.TryParse(tempTime[0] + ":" + tempTime[1] + ":" + tempTime[2], out DateTime tempTime1))
+                                && DateTime.TryParse(tempDate[0] + "/" + tempDate[1] + "/" + tempDate[2], out DateTime slotDate)
+                                && DateTime.TryParse(tempTime[0] + ":" + tempTime[1] + ":" + tempTime[2], out DateTime slotTime))
                             {
-                                txtSlot3Date.Text = tempDate1.ToShortDateString() + " " + tempTime1.ToShortTimeString();
-                                appClass.dtcInfo[3].date = tempDate1.ToShortDateString();
-                                appClass.dtcInfo[3].time = tempTime1.ToShortTimeString();
+                                txtSlot3Date.Text = slotDate.ToShortDateString() + " " + slotTime.ToShortTimeString();
+                                appClass.dtcInfo[3].date = slotDate.ToShortDateString();
+                                appClass.dtcInfo[3].time = slotTime.ToShortTimeString();
                             }
                             txtSlot3Registration.IsEnabled = true;
                             txtSlot3Registration.IsReadOnly = false;
@@ -133,12 +133,12 @@ namespace GarraNia
                             txtSlot4VIN.Text = (BytesToAscii(tempVIN));
                             txtSlot4VIN.Text = txtSlot4VIN.Text.Replace("?", "x");
                             if ((tempDate[0] != 255) && (tempDate[1] != 255) && (tempDate[2] != 255)
-                                && DateTime.TryParse(tempDate[0] + "/" + tempDate[1] + "/" + tempDate[2], out DateTime tempDate1)
-                                && DateTime.TryParse(tempTime[0] + ":" + tempTime[1] + ":" + tempTime[2], out DateTime tempTime1))
+                                && DateTime.TryParse(tempDate[0] + "/" + tempDate[1] + "/" + tempDate[2], out DateTime slotDate)
+                                && DateTime.TryParse(tempTime[0] + ":" + tempTime[1] + ":" + tempTime[2], out DateTime slotTime))
                             {
-                                txtSlot4Date.Text = tempDate1.ToShortDateString() + " " + tempTime1.ToShortTimeString();
-                                appClass.dtcInfo[4].date = tempDate1.ToShortDateString();
-                                appClass.dtcInfo[4].time = tempTime1.ToShortTimeString();
+                                txtSlot4Date.Text = slotDate.ToShortDateString() + " " + slotTime.ToShortTimeString();
+                                appClass.dtcInfo[4].date = slotDate.ToShortDateString();
+                                appClass.dtcInfo[4].time = slotTime.ToShortTimeString();
                             }
                             txtSlot4Registration.IsEnabled = true;
                             txtSlot4Registration.IsReadOnly = false;
@@ -159,12 +159,12 @@ namespace GarraNia
                             txtSlot5VIN.Text = (BytesToAscii(tempVIN));
                             txtSlot5VIN.Text = txtSlot5VIN.Text.Replace("?", "x");
                             if ((tempDate[0] != 255) && (tempDate[1] != 255) && (tempDate[2] != 255)
-                                && DateTime.TryParse(tempDate[0] + "/" + tempDate[1] + "/" + tempDate[2], out DateTime tempDate1)
-                                && DateTime.TryParse(tempTime[0] + ":" + tempTime[1] + ":" + tempTime[2], out DateTime tempTime1))
+                                && DateTime.TryParse(tempDate[0] + "/" + tempDate[1] + "/" + tempDate[2], out DateTime slotDate)
+                                && DateTime.TryParse(tempTime[0] + ":" + tempTime[1] + ":" + tempTime[2], out DateTime slotTime))
                             {
-                                txtSlot5Date.Text = tempDate1.ToShortDateString() + " " + tempTime1.ToShortTimeString();
-                                appClass.dtcInfo[5].date = tempDate1.ToShortDateString();
-                                appClass.dtcInfo[5].time = tempTime1.ToShortTimeString();
+                                txtSlot5Date.Text = slotDate.ToShortDateString() + " " + slotTime.ToShortTimeString();
+                                appClass.dtcInfo[5].date = slotDate.ToShortDateString();
+                                appClass.dtcInfo[5].time = slotTime.ToShortTimeString();
                             }
                             txtSlot5Registration.IsEnabled = true;
                             txtSlot5Registration.IsReadOnly = false;
@@ -251,8 +251,8 @@ namespace GarraNia
                     XmlText vinText = doc.CreateTextNode(vin);
                     vinElement.AppendChild(vinText);
                     vehicleElement.AppendChild(vinElement);
-                    // Appending the same element a second time at line 236 only moves it to the
-                    // end, so a single Vehicle entry results.
+                    // Appending the same element again below only moves it to the end, so a single
+                    // Vehicle entry results.
                     doc.DocumentElement.AppendChild(vehicleElement);
 
                     XmlElement regElement;
@@ -266,8 +266,7 @@ namespace GarraNia
             }
             catch (Exception ex)
             {
-                string exception = ex.Message;
-                System.Windows.MessageBox.Show(exception, "BRATAVIK SST App Hub", MessageBoxButton.OK, MessageBoxImage.Error);
+                System.Windows.MessageBox.Show(ex.Message, "BRATAVIK SST App Hub", MessageBoxButton.OK, MessageBoxImage.Error);
             }
         }
 
@@ -373,7 +372,7 @@ namespace GarraNia
             }
         }
 
-        // No other code names a DTC read command byte: 0x65, beside the erase's 0x64, is this tool's choice.
+        // The command byte that asks the device for a saved DTC block; the erase command is 0x64.
         private const byte DTCReadCommand = 0x65;
 
         /// <summary>
@@ -514,27 +513,27 @@ namespace GarraNia
                 // fields stay empty.
                 if (appClass.ptbid > 0)
                 {
-                    DataView dview = null;
+                    DataView dealerView = null;
 
-                    DataTable tbla = null;
-                    DataSet dset = null;
-                    dset = _WebService.GetActiveDeviceStatus(appClass.ptbid);
+                    DataTable dealerTable = null;
+                    DataSet dealerSet = null;
+                    dealerSet = _WebService.GetActiveDeviceStatus(appClass.ptbid);
 
-                    if (dset != null)
+                    if (dealerSet != null)
                     {
-                        tbla = dset.Tables[0];
+                        dealerTable = dealerSet.Tables[0];
                     }
 
-                    if (tbla != null)
+                    if (dealerTable != null)
                     {
-                        dview = tbla.DefaultView;
+                        dealerView = dealerTable.DefaultView;
                     }
 
-                    if (dview != null)
+                    if (dealerView != null)
                     {
                         // When the service returns several rows, the last row's values are the
                         // ones used.
-                        foreach (DataRowView drow in dview)
+                        foreach (DataRowView drow in dealerView)
                         {
                             DealerCompanyName = (drow["CompanyName"].ToString());
                             DealerLine1 = (drow["Line1"].ToString());
@@ -551,25 +550,25 @@ namespace GarraNia
 
                 #region Get App and Version
 
-                DataView dview2 = null;
+                DataView versionView = null;
 
-                DataTable tb = null;
-                DataSet ds = null;
-                ds = _WebService.GetAppAndVersionByProduct(appClass.SerialNumber, appClass.DeviceID);
+                DataTable versionTable = null;
+                DataSet versionSet = null;
+                versionSet = _WebService.GetAppAndVersionByProduct(appClass.SerialNumber, appClass.DeviceID);
 
-                if (ds != null)
+                if (versionSet != null)
                 {
-                    tb = ds.Tables[0];
+                    versionTable = versionSet.Tables[0];
                 }
 
-                if (tb != null)
+                if (versionTable != null)
                 {
-                    dview2 = tb.DefaultView;
+                    versionView = versionTable.DefaultView;
                 }
 
-                if (dview2 != null)
+                if (versionView != null)
                 {
-                    foreach (DataRowView drow in dview2)
+                    foreach (DataRowView drow in versionView)
                     {
                         // The DTC version comes from the row with this exact application name. The
                         // menu type and version come from any row whose name contains "menu", and
@@ -638,7 +637,7 @@ namespace GarraNia
                 // The loop test and the end-of-list check further down both keep the cursor at
                 // least 12 bytes short of the end.
                 int bufferIndex = 37;
-                int pcbuIndex = 0;
+                int dtcIndex = 0;
                 while (bufferIndex < (appClass.dtcInfo[slotNum].data.Length - 12))
                 {
                     // The status byte is read here but never used. The cursor skips it and the
@@ -759,7 +758,7 @@ namespace GarraNia
                     else { bufferIndex++; }
 
                     //Add extracted DTC data to list of DTCs
-                    appClass.dtcInfo[slotNum].dtcData.Add(pcbuIndex, tempDTCData);
+                    appClass.dtcInfo[slotNum].dtcData.Add(dtcIndex, tempDTCData);
 
                     //Check that we have reached the end of the list, or the start of the next DTC
                     if (appClass.isChinese)
@@ -784,7 +783,7 @@ namespace GarraNia
                             break;
                         }
                     }
-                    pcbuIndex++;
+                    dtcIndex++;
                 }
             }
             catch (Exception)

@@ -155,10 +155,10 @@ namespace GarraNia
 
         private void tabDTC_LostFocus(object sender, RoutedEventArgs e)
         {
-            TabItem tabI = (TabItem)sender;
+            TabItem tabItem = (TabItem)sender;
             // LostFocus also fires when focus moves to a child control inside the tab, so the
             // slots are only cleared once the tab is actually deselected.
-            if (!tabI.IsSelected)
+            if (!tabItem.IsSelected)
             {
                 ClearDTCInfo();
             }
@@ -197,7 +197,7 @@ namespace GarraNia
             {
                 for (int i = 0; i < 5; i++)
                 {
-                    if (DACommsWrapper._HostConfigure((uint)0) == 0) { appClass.isDAVINAHostConfigureOK = true; break; }
+                    if (DACommsWrapper._HostConfigure(0) == 0) { appClass.isDAVINAHostConfigureOK = true; break; }
                     Thread.Sleep(250);
                 }
             }
@@ -383,12 +383,12 @@ namespace GarraNia
                                 // Reading the value back after writing confirms it was stored;
                                 // only a matching read sets isLanguageSaved, so the reflash prompt
                                 // never appears after a write that did not stick.
-                                if ((string)Microsoft.Win32.Registry.GetValue(userCulRegIntel, "512Lang", "not_found").ToString() == setLanguage) { isLanguageSaved = true; }
+                                if (Microsoft.Win32.Registry.GetValue(userCulRegIntel, "512Lang", "not_found").ToString() == setLanguage) { isLanguageSaved = true; }
                             }
                             else
                             {
                                 Microsoft.Win32.Registry.SetValue(userCulRegWow64, "512Lang", setLanguage, Microsoft.Win32.RegistryValueKind.String);
-                                if ((string)Microsoft.Win32.Registry.GetValue(userCulRegWow64, "512Lang", "not_found").ToString() == setLanguage) { isLanguageSaved = true; }
+                                if (Microsoft.Win32.Registry.GetValue(userCulRegWow64, "512Lang", "not_found").ToString() == setLanguage) { isLanguageSaved = true; }
                             }
 
                             if (isLanguageSaved)

@@ -244,7 +244,7 @@ namespace GarraNia
 
                         // The user area is indexed directly from here on. A zero-length area makes
                         // this line throw, and the catch below returns false.
-                        byte[] softwareVerionID = { userArea[0], userArea[1] };
+                        byte[] softwareVersionID = { userArea[0], userArea[1] };
                         bool isRemoteApplicationUpdated = false;
                         byte[] updatedFTD2XXSector = new byte[20];
 
@@ -434,7 +434,7 @@ namespace GarraNia
 
                         ftStatus = myFtdiDevice.EEReadUserArea(userArea, ref bufferSize);
 
-                        byte[] softwareVerionID = { userArea[0], userArea[1] };
+                        byte[] softwareVersionID = { userArea[0], userArea[1] };
                         bool isRemoteApplicationUpdated = false;
                         byte[] updatedFTD2XXSector = new byte[20];
                         // This list is narrower than the one in SetFTDI. The other application
@@ -908,7 +908,7 @@ namespace GarraNia
 
                         try
                         {
-                            string language = cul.Name.ToString();
+                            string language = cul.Name;
                             if (isDebug)
                             {
                                 language = cul.Parent.ToString();
@@ -972,14 +972,14 @@ namespace GarraNia
                     }
                     // The fade steps by 0.0001, which is about 10,000 iterations each way, all run
                     // synchronously on the UI thread. Only the final opacity is ever rendered.
-                    double iOpacity = 0.0001;
+                    double opacityStep = 0.0001;
                     // Fading happens only on the 15-second interval. The first display, on the
                     // 1-second interval, appears without a fade.
                     if (timerAdBanner.Interval == 15000)
                     {
                         while (advertImage1.Opacity >= 0)
                         {
-                            advertImage1.Opacity = advertImage1.Opacity - iOpacity;
+                            advertImage1.Opacity = advertImage1.Opacity - opacityStep;
                             advertText1.Opacity = advertImage1.Opacity;
                             advertTitle1.Opacity = advertText1.Opacity;
                         }//end while opacity
@@ -1019,7 +1019,7 @@ namespace GarraNia
                     {
                         while (advertImage1.Opacity <= 1)
                         {
-                            advertImage1.Opacity = advertImage1.Opacity + iOpacity;
+                            advertImage1.Opacity = advertImage1.Opacity + opacityStep;
                             advertText1.Opacity = advertImage1.Opacity;
                             advertTitle1.Opacity = advertText1.Opacity;
                         }
@@ -1130,7 +1130,7 @@ namespace GarraNia
                     // lblFirmware holds the same "current language" caption, with the name split
                     // into lblFirmwareText.
                     lblFirmware.Content = res_man.GetString("TXT_CURRENT_LANGUAGE", cul);
-                    lblFirmwareText.Content = language.Substring(0, 1).ToUpper() + language.Substring(1, language.Length - 1).ToLower(); ;
+                    lblFirmwareText.Content = language.Substring(0, 1).ToUpper() + language.Substring(1, language.Length - 1).ToLower();
                     lblFirmware.Visibility = Visibility.Visible;
                     lblFirmwareText.Visibility = Visibility.Visible;
             }

@@ -148,8 +148,8 @@ namespace GarraNia
 
         /// <summary>
         /// Bit values for the connection-state flags, so several can be set at once and each is
-        /// tested with a mask rather than by equality. Values 0x8 is not used, so a set state of
-        /// 0x3 means both modem and LAN.
+        /// tested with a mask rather than by equality. 0x8 is not used. A state of 0x3 means
+        /// both modem and LAN.
         /// </summary>
         [Flags]
         enum ConnectionState : int

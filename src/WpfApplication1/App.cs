@@ -14,7 +14,7 @@ namespace WpfApplication1
 
         protected override void OnStartup(StartupEventArgs theArgs)
         {
-            bool bMutexFlag = new bool();
+            bool bMutexFlag;
 
             myMutex = new Mutex(true, "Firmware Upgrade Tool", out bMutexFlag);
 
